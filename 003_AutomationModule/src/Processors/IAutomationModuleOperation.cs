@@ -1,0 +1,13 @@
+using System.Windows;
+
+namespace AutomationModule.Processors
+{
+    public interface IAutomationModuleOperation
+    {
+        void Cancel();
+
+        void Execute();
+
+        Window GetWindow();
+    }
+}

@@ -1,0 +1,9 @@
+using AutomationModule.Views;
+
+namespace AutomationModule.WindowFactories
+{
+    public interface IAboutWindowFactory
+    {
+        AboutWindow Create();
+    }
+}

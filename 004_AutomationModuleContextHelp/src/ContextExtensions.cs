@@ -1,0 +1,18 @@
+using System.Data.Entity;
+using System.Threading.Tasks;
+
+namespace AutomationModule.ContextHelp
+{
+    public static class ContextExtensions
+    {
+        public static Task<int> RunScriptAsTransaction(this DbContext context, string scriptContent)
+        {
+            using (var transaction = context.Database.BeginTransaction())
+            {
+                var result = context.Database.ExecuteSqlCommandAsync(scriptContent);
+                transaction.Commit();
+                return result;
+            }
+        }
+    }
+}

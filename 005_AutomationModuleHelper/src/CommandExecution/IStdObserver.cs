@@ -1,0 +1,7 @@
+namespace AutomationModule.Helper.CommandExecution
+{
+    public interface IStdObserver
+    {
+        void Update(string content);
+    }
+}

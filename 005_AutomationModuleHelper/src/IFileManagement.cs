@@ -1,0 +1,7 @@
+namespace AutomationModule.Helper
+{
+    public interface IFileManagement
+    {
+        bool HasFolderWritePermissions(string path);
+    }
+}

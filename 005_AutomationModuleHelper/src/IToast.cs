@@ -1,0 +1,7 @@
+namespace AutomationModule.Helper
+{
+    public interface IToast
+    {
+        void NotifyUser(string message);
+    }
+}

@@ -1,0 +1,7 @@
+namespace AutomationModule.Helper
+{
+    public interface IValidOrNot
+    {
+        bool IsValid { get; }
+    }
+}

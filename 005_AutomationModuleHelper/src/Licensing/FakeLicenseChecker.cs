@@ -1,0 +1,10 @@
+namespace AutomationModule.Helper.Licensing
+{
+    public class FakeLicenseChecker : ILicenseChecker
+    {
+        public bool HasLicense()
+        {
+            return true;
+        }
+    }
+}

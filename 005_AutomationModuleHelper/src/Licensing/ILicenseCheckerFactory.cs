@@ -1,0 +1,7 @@
+namespace AutomationModule.Helper.Licensing
+{
+    public interface ILicenseCheckerFactory
+    {
+        ILicenseChecker Create(LicenseCheckerType licenseCheckerType);
+    }
+}

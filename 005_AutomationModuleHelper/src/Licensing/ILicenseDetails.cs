@@ -1,0 +1,11 @@
+using System;
+
+namespace AutomationModule.Helper.Licensing
+{
+    public interface ILicenseDetails
+    {
+        UInt16 Module { get; }
+        byte MajorVersion { get; }
+        byte MinorVersion { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace AutomationModule.Helper.Licensing
+{
+    public enum LicenseCheckerType
+    {
+        Product,
+        ScriptImport,
+        Fake
+    }
+}

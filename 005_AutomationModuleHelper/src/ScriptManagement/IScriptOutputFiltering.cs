@@ -1,0 +1,7 @@
+namespace AutomationModule.Helper.ScriptManagement
+{
+    public interface IScriptOutputFiltering
+    {
+        ScriptOutputForPlugin Filter(string content);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Nordeno.Licensing.RegistrationWizard.Licensing
+{
+	public partial class RegistrationResultControl
+	{
+	}
+}

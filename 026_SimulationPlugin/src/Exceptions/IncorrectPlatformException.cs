@@ -1,0 +1,11 @@
+using System;
+
+namespace SimulationPlugin.Exceptions
+{
+    public class IncorrectPlatformException : Exception
+    {
+        public IncorrectPlatformException()
+        {
+        }
+    }
+}
