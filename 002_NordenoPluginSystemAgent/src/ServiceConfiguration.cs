@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 
 using Nordeno.PluginSystem.Agent.Contracts;
@@ -18,7 +19,7 @@ namespace Nordeno.PluginSystem.Agent
     {
         #region Public Methods
 
-        public static NetNamedPipeBinding CreateBinding ()
+        public static Binding CreateBinding ()
         {
             NetNamedPipeBinding binding = new NetNamedPipeBinding ();
 
@@ -29,14 +30,15 @@ namespace Nordeno.PluginSystem.Agent
             binding.SendTimeout = TimeSpan.MaxValue;
             binding.Security.Mode = NetNamedPipeSecurityMode.None;
 
-            return binding;
+            return MonoTransport.IsActive ? (Binding) MonoTransport.CreateBinding (binding) : binding;
         }
 
         public static EndpointAddress CreateEndpointAddress (int sessionId)
         {
             string uri = string.Format (CultureInfo.InvariantCulture, "net.pipe://localhost/Nordeno/PluginSystemAgent{0}", sessionId);
 
-            return new EndpointAddress (uri);
+            // Under Mono each session's agent listens on its own port after the server's.
+            return MonoTransport.IsActive ? MonoTransport.CreateEndpointAddress (new EndpointAddress (uri), 1 + sessionId) : new EndpointAddress (uri);
         }
 
         public static ServiceEndpoint CreateEndpoint (int sessionId)
@@ -45,7 +47,7 @@ namespace Nordeno.PluginSystem.Agent
             var binding = CreateBinding ();
             var contract = ContractDescription.GetContract (typeof (IService));
 
-            return new ServiceEndpoint (contract, binding, endPointAddress);
+            return MonoTransport.AdaptEndpoint (new ServiceEndpoint (contract, binding, endPointAddress));
         }
         #endregion
     }

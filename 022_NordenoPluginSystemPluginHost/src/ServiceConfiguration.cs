@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using Nordeno.PluginSystem.PluginHost.Contracts;
 
@@ -10,7 +12,7 @@ namespace Nordeno.PluginSystem.PluginHost
     /// </summary>
     public static class ServiceConfiguration
     {
-        private static NetNamedPipeBinding CreateBinding()
+        private static Binding CreateBinding()
         {
             var binding = new NetNamedPipeBinding();
             binding.MaxBufferSize = 1024 * 1024;
@@ -19,12 +21,14 @@ namespace Nordeno.PluginSystem.PluginHost
             binding.ReceiveTimeout = TimeSpan.MaxValue;
             binding.SendTimeout = TimeSpan.MaxValue;
 
-            return binding;
+            return MonoTransport.IsActive ? (Binding)MonoTransport.CreateBinding(binding) : binding;
         }
 
         private static EndpointAddress CreateEndpointAddress(string hostId)
         {
-            return new EndpointAddress(@"net.pipe://localhost/PluginHost" + hostId);
+            var address = new EndpointAddress(@"net.pipe://localhost/PluginHost" + hostId);
+            // Under Mono each host listens on a port derived from its identifier, above the agents'.
+            return MonoTransport.IsActive ? MonoTransport.CreateEndpointAddress(address, 100 + hostId.Aggregate(0, (hash, c) => (hash * 31 + c) % 20000)) : address;
         }
 
         /// <summary>
@@ -33,7 +37,7 @@ namespace Nordeno.PluginSystem.PluginHost
         public static ServiceEndpoint CreateEndpoint(string hostId)
         {
             var contract = ContractDescription.GetContract(typeof(IService));
-            return new ServiceEndpoint(contract, CreateBinding(), CreateEndpointAddress(hostId));
+            return MonoTransport.AdaptEndpoint(new ServiceEndpoint(contract, CreateBinding(), CreateEndpointAddress(hostId)));
         }
 
         private static DuplexChannelFactory<IService> CreateChannelFactory(string hostId, IServiceCallback callback)

@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using Nordeno.PluginSystem.Server.Contracts;
 
@@ -11,12 +12,13 @@ namespace Nordeno.PluginSystem.Server
     public static class ServiceConfiguration 
     {
         /// <summary>
-        /// Creates a new <see cref="NetNamedPipeBinding"/> for the <see cref="IService"/> service contract.
+        /// Creates a new <see cref="NetNamedPipeBinding"/> for the <see cref="IService"/> service contract
+        /// (its TCP stand-in under Mono).
         /// </summary>
         /// <returns>A new instance of the created binding.</returns>
-        public static NetNamedPipeBinding CreateBinding() 
+        public static Binding CreateBinding() 
         {
-            return new NetNamedPipeBinding 
+            var binding = new NetNamedPipeBinding 
             {
                 MaxBufferSize = 1048576,
                 MaxReceivedMessageSize = 1048576,
@@ -31,6 +33,7 @@ namespace Nordeno.PluginSystem.Server
                     Mode = NetNamedPipeSecurityMode.None
                 }
             };
+            return MonoTransport.IsActive ? (Binding)MonoTransport.CreateBinding(binding) : binding;
         }
 
         /// <summary>
@@ -39,7 +42,8 @@ namespace Nordeno.PluginSystem.Server
         /// <returns>A new instance of the endpoint address.</returns>
         public static EndpointAddress CreateEndpointAddress() 
         {
-            return new EndpointAddress("net.pipe://localhost/Nordeno/PluginSystem");
+            var address = new EndpointAddress("net.pipe://localhost/Nordeno/PluginSystem");
+            return MonoTransport.IsActive ? MonoTransport.CreateEndpointAddress(address, 0) : address;
         }
 
         /// <summary>
@@ -48,10 +52,10 @@ namespace Nordeno.PluginSystem.Server
         /// <returns>A new instance of the service endpoint.</returns>
         public static ServiceEndpoint CreateEndpoint() 
         {
-            return new ServiceEndpoint(
+            return MonoTransport.AdaptEndpoint(new ServiceEndpoint(
                 ContractDescription.GetContract(typeof(IService)), 
                 CreateBinding(), 
-                CreateEndpointAddress());
+                CreateEndpointAddress()));
         }
     }
 }

@@ -7,13 +7,15 @@ namespace Nordeno.PluginSystem
 	public static class ServiceChannel
 	{
 		/// <summary>
-		/// Closes a communication object gracefully, or aborts it when that fails.
+		/// Closes a communication object gracefully, or aborts it when that fails. Under Mono the
+		/// graceful close of a client's duplex channel waits a minute for an answer that never comes,
+		/// so clients are aborted there.
 		/// </summary>
 		public static void Close(ICommunicationObject communicationObject)
 		{
 			try
 			{
-				if (communicationObject.State == CommunicationState.Faulted)
+				if (communicationObject.State == CommunicationState.Faulted || (MonoTransport.IsActive && !(communicationObject is ServiceHostBase)))
 				{
 					communicationObject.Abort();
 				}
