@@ -255,12 +255,12 @@ namespace Nordeno.PluginSystem.Agent
 				if (error is OperationNotFoundException)
 				{
 					var faultException = new FaultException<OperationNotFoundFault>(new OperationNotFoundFault(), error.GetBaseException().Message);
-					fault = Message.CreateMessage(version, faultException.CreateMessageFault(), "http://www.nordeno.com/PluginSystem/Agent/OperationNotFoundFault");
+					fault = Message.CreateMessage(version, faultException.CreateMessageFault(), OperationNotFoundFault.Action);
 				}
 				else
 				{
 					var faultException = new FaultException<ServiceFault>(new ServiceFault(), error.GetBaseException().Message);
-					fault = Message.CreateMessage(version, faultException.CreateMessageFault(), "http://www.nordeno.com/PluginSystem/Agent/ServiceFault");
+					fault = Message.CreateMessage(version, faultException.CreateMessageFault(), ServiceFault.Action);
 				}
 			}
 		}

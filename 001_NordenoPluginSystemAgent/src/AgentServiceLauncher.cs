@@ -110,7 +110,7 @@ namespace Nordeno.PluginSystem.Agent
 		{
 			// The endpoint depends on the session id, so a second agent in the same session
 			// collides at Open while other sessions do not.
-			var serviceEndpoint = ServiceConfiguration.CreateEndpoint(Process.GetCurrentProcess().SessionId);
+			var serviceEndpoint = ServiceConfiguration.CreateEndpoint(System.Diagnostics.Process.GetCurrentProcess().SessionId);
 
 			Trace.TraceInformation("Opening host at {0}...", serviceEndpoint.Address);
 

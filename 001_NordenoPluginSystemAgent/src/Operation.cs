@@ -16,6 +16,8 @@ using Nordeno.PluginSystem.PluginHost.Contracts;
 using Nordeno.PluginSystem.Server;
 using Nordeno.PluginSystem.Server.Contracts;
 using IServiceCallback = Nordeno.PluginSystem.Agent.Contracts.IServiceCallback;
+using AddOperationRequest = Nordeno.PluginSystem.PluginHost.Contracts.AddOperationRequest;
+using UpdateOperationRequest = Nordeno.PluginSystem.PluginHost.Contracts.UpdateOperationRequest;
 
 namespace Nordeno.PluginSystem.Agent
 {

@@ -110,7 +110,7 @@ namespace Nordeno.PluginSystem.Agent
                         _hostProcess = new PluginHostProcess(_processorArchitecture);
                         _hostProcess.Start();
 
-                        hostChannel = ServiceConfiguration.CreateChannel(_hostProcess.HostId, this);
+                        hostChannel = PluginHost.ServiceConfiguration.CreateChannel(_hostProcess.HostId, this);
 
                         _hostChannel = hostChannel;
                     }

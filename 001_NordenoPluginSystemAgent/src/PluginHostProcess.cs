@@ -46,9 +46,9 @@ namespace Nordeno.PluginSystem.Agent {
 
 		public void Start() {
 			string hostPath = HostConfiguration.GetHostPath(_processorArchitecture);
-			var hostContext = new HostExecutionContext {HostId = _hostId};
-			var readyEvent = new EventWaitHandle(false, EventResetMode.ManualReset, HostConfiguration.GetReadyEventName(_hostId.ToString()));
-			_stopEvent = new EventWaitHandle(false, EventResetMode.ManualReset, HostConfiguration.GetStopEventName(_hostId.ToString()));
+			var hostContext = new PluginHost.HostExecutionContext {HostId = _hostId};
+			var readyEvent = CrossProcessEvent.Create(HostConfiguration.GetReadyEventName(_hostId.ToString()));
+			_stopEvent = CrossProcessEvent.Create(HostConfiguration.GetStopEventName(_hostId.ToString()));
 			Trace.TraceInformation("Launching '{0}' in a separate process...", hostPath);
 			_task = Task.Factory.StartNew(() => {
 				// This value is reported when no exit code is obtained; an exception replaces it

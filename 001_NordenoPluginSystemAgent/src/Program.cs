@@ -24,6 +24,7 @@ namespace Nordeno.PluginSystem.Agent
 				try
 				{
 					launcher.Start();
+					launcher.Stopped += delegate { Application.Exit(); };
 
 					// Blocks until the message loop is exited, so Stop runs only afterwards.
 					Application.Run();

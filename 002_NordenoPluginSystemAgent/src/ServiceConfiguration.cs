@@ -30,7 +30,7 @@ namespace Nordeno.PluginSystem.Agent
             binding.SendTimeout = TimeSpan.MaxValue;
             binding.Security.Mode = NetNamedPipeSecurityMode.None;
 
-            return MonoTransport.IsActive ? (Binding) MonoTransport.CreateBinding (binding) : binding;
+            return MonoTransport.IsActive ? MonoTransport.CreateBinding (binding) : binding;
         }
 
         public static EndpointAddress CreateEndpointAddress (int sessionId)

@@ -10,6 +10,30 @@ using System.Runtime.InteropServices;
   {
     public unsafe partial class DatabaseExternalProperties : IDisposable
     {
+      internal DatabaseExternalProperties(DalraRa.Database* db)
+      {
+        mp_db_ext_properties = DalraRa.DatabaseExternalProperties.Create(db);
+      }
+
+      public PlatformExternalProperties GetProperties(Platform platform)
+      {
+        PlatformExternalProperties result = new PlatformExternalProperties(DalraRa.DatabaseExternalProperties.GetProperties(mp_db_ext_properties, platform.GetUnmanagedPlatform()));
+        GC.KeepAlive(this);
+        return result;
+      }
+
+      void DoDispose()
+      {
+        DalraRa.DatabaseExternalProperties* properties = mp_db_ext_properties;
+        if (properties != null)
+        {
+          DalraRa.DatabaseExternalProperties.Destroy(properties);
+          NativeMethods.Delete(properties, 8UL);
+        }
+        mp_db_ext_properties = null;
+        GC.KeepAlive(this);
+      }
+
       public void Dispose()
       {
         Dispose(true);

@@ -20,6 +20,43 @@ using System.Runtime.InteropServices;
         mp_database = db;
       }
 
+      public Database() : this(DalraRa.Database.Create())
+      {
+      }
+
+      public void LoadFile(string path)
+      {
+        DalraRa.Database.LoadFile(mp_database, path);
+        GC.KeepAlive(this);
+      }
+
+      public void SaveFile(string path)
+      {
+        DalraRa.Database.SaveFile(mp_database, path);
+        GC.KeepAlive(this);
+      }
+
+      public Assembly GetAssembly(int index)
+      {
+        Assembly result = new Assembly(DalraRa.Database.GetAssembly(mp_database, index));
+        GC.KeepAlive(this);
+        return result;
+      }
+
+      public Platform GetPlatform(int index)
+      {
+        Platform result = new Platform(DalraRa.Database.GetPlatform(mp_database, index));
+        GC.KeepAlive(this);
+        return result;
+      }
+
+      public Part GetUniquePart(int index)
+      {
+        Part result = new Part(DalraRa.Database.GetUniquePart(mp_database, index));
+        GC.KeepAlive(this);
+        return result;
+      }
+
       public void Dispose()
       {
         Dispose(true);
@@ -53,7 +90,7 @@ using System.Runtime.InteropServices;
 
       public int GetNumUniqueParts()
       {
-        int result = DalraRa.Database.GetNumAssemblies(mp_database);
+        int result = DalraRa.Database.GetNumUniqueParts(mp_database);
         GC.KeepAlive(this);
         return result;
       }

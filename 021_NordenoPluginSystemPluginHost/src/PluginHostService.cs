@@ -260,20 +260,20 @@ namespace Nordeno.PluginSystem.PluginHost
 			{
 				var exception = new FaultException<OperationCanceledFault>(new OperationCanceledFault(),
 				                                                           error.GetBaseException().Message);
-				fault = Message.CreateMessage(version, exception.CreateMessageFault(), "http://www.nordeno.example/PluginSystem/PluginHost/OperationCanceledFault");
+				fault = Message.CreateMessage(version, exception.CreateMessageFault(), OperationCanceledFault.Action);
 				return;
 			}
 			if (error is OperationNotFoundException)
 			{
 				var exception = new FaultException<OperationNotFoundFault>(new OperationNotFoundFault(),
 				                                                           error.GetBaseException().Message);
-				fault = Message.CreateMessage(version, exception.CreateMessageFault(), "http://www.nordeno.example/PluginSystem/PluginHost/OperationNotFoundFault");
+				fault = Message.CreateMessage(version, exception.CreateMessageFault(), OperationNotFoundFault.Action);
 				return;
 			}
 
 			var serviceFaultException = new FaultException<ServiceFault>(new ServiceFault(),
 			                                                             error.GetBaseException().Message);
-			fault = Message.CreateMessage(version, serviceFaultException.CreateMessageFault(), "http://www.nordeno.example/PluginSystem/PluginHost/ServiceFault");
+			fault = Message.CreateMessage(version, serviceFaultException.CreateMessageFault(), ServiceFault.Action);
 		}
 
 		void IServiceBehavior.AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)

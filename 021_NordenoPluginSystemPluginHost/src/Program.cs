@@ -77,7 +77,7 @@ namespace Nordeno.PluginSystem.PluginHost
 					Trace.TraceInformation("Opening host at {0}...", endpoint.Address);
 					// Both events are opened, not created, so the client must create them before
 					// starting this process, or OpenExisting throws.
-					using (EventWaitHandle stopEvent = EventWaitHandle.OpenExisting(HostConfiguration.GetStopEventName(context.HostId)))
+					using (EventWaitHandle stopEvent = CrossProcessEvent.OpenExisting(HostConfiguration.GetStopEventName(context.HostId)))
 					{
 						Action<Exception> faulted = delegate(Exception e)
 						{
@@ -95,7 +95,7 @@ namespace Nordeno.PluginSystem.PluginHost
 							Trace.TraceInformation("Ready to host.");
 
 							// Signal that the host is ready
-							using (EventWaitHandle readyEvent = EventWaitHandle.OpenExisting(HostConfiguration.GetReadyEventName(context.HostId)))
+							using (EventWaitHandle readyEvent = CrossProcessEvent.OpenExisting(HostConfiguration.GetReadyEventName(context.HostId)))
 							{
 								readyEvent.Set();
 							}

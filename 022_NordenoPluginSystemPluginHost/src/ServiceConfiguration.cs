@@ -21,7 +21,7 @@ namespace Nordeno.PluginSystem.PluginHost
             binding.ReceiveTimeout = TimeSpan.MaxValue;
             binding.SendTimeout = TimeSpan.MaxValue;
 
-            return MonoTransport.IsActive ? (Binding)MonoTransport.CreateBinding(binding) : binding;
+            return MonoTransport.IsActive ? MonoTransport.CreateBinding(binding) : binding;
         }
 
         private static EndpointAddress CreateEndpointAddress(string hostId)

@@ -33,7 +33,7 @@ namespace Nordeno.PluginSystem.Server
                     Mode = NetNamedPipeSecurityMode.None
                 }
             };
-            return MonoTransport.IsActive ? (Binding)MonoTransport.CreateBinding(binding) : binding;
+            return MonoTransport.IsActive ? MonoTransport.CreateBinding(binding) : binding;
         }
 
         /// <summary>

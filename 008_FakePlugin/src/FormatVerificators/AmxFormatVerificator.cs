@@ -203,6 +203,12 @@ namespace FakePlugin.FormatVerificators
 		void IFormatVerificator<DatabaseType>.QueryInput(IProcessContext processContext)
 		{
 			tempDirectory = new TempDirectory();
+			PropertiesChangedEventArgs operationPropertyChangedEventArgs = null;
+			processContext.PropertiesChanged += delegate(object sender, PropertiesChangedEventArgs e)
+			{
+				operationPropertyChangedEventArgs = e;
+			};
+
 			using (var propertiesUpdater = processContext.UpdateProperties())
 			{
 				var inputDescriptor = new Nordeno.PluginSystem.PropertyCollection();
@@ -214,12 +220,6 @@ namespace FakePlugin.FormatVerificators
 
 				propertiesUpdater.Commit();
 			}
-
-			PropertiesChangedEventArgs operationPropertyChangedEventArgs = null;
-			processContext.PropertiesChanged += delegate(object sender, PropertiesChangedEventArgs e)
-			{
-				operationPropertyChangedEventArgs = e;
-			};
 
 			bool spinResult = SpinWait.SpinUntil(() => operationPropertyChangedEventArgs != null, TimeSpan.FromSeconds(10.0));
 			if (!spinResult)
@@ -257,6 +257,12 @@ namespace FakePlugin.FormatVerificators
 
 		void IFormatVerificator<DatabaseType>.QueryApplyOutput(IProcessContext processContext, string changedDatabaseFile)
 		{
+			PropertiesChangedEventArgs operationPropertyChangedEventArgs = null;
+			processContext.PropertiesChanged += delegate(object sender, PropertiesChangedEventArgs e)
+			{
+				operationPropertyChangedEventArgs = e;
+			};
+
 			using (var propertiesUpdater = processContext.UpdateProperties())
 			{
 				var outputDescriptor = new Nordeno.PluginSystem.PropertyCollection();
@@ -268,12 +274,6 @@ namespace FakePlugin.FormatVerificators
 
 				propertiesUpdater.Commit();
 			}
-
-			PropertiesChangedEventArgs operationPropertyChangedEventArgs = null;
-			processContext.PropertiesChanged += delegate(object sender, PropertiesChangedEventArgs e)
-			{
-				operationPropertyChangedEventArgs = e;
-			};
 
 			bool spinResult = SpinWait.SpinUntil(() => operationPropertyChangedEventArgs != null, TimeSpan.FromSeconds(10.0));
 			if (!spinResult)

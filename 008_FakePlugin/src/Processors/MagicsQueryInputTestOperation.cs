@@ -22,6 +22,12 @@ namespace FakePlugin.Processors
 
 				try
 				{
+					PropertiesChangedEventArgs operationPropertyChangedEventArgs = null;
+					processContext.PropertiesChanged += (sender, e) =>
+					{
+						operationPropertyChangedEventArgs = e;
+					};
+
 					using (var propertiesUpdater = processContext.UpdateProperties())
 					{
 						
@@ -35,12 +41,6 @@ namespace FakePlugin.Processors
 						propertiesUpdater.Commit();
 					}
 					
-					PropertiesChangedEventArgs operationPropertyChangedEventArgs = null;
-					processContext.PropertiesChanged += (sender, e) =>
-					{
-						operationPropertyChangedEventArgs = e;
-					};
-
 					bool spinResult = SpinWait.SpinUntil(() => operationPropertyChangedEventArgs != null, TimeSpan.FromSeconds(10.0));
 					if (!spinResult)
 					{

@@ -2,6 +2,7 @@ namespace Nordeno.PluginSystem
 {
 	using System;
 	using System.Globalization;
+	using System.Reflection;
 	using System.ServiceModel;
 	using System.ServiceModel.Channels;
 	using System.ServiceModel.Description;
@@ -15,8 +16,10 @@ namespace Nordeno.PluginSystem
 	/// variable NORDENO_PLUGINSYSTEM_PORT (default 8730). Mono's sockets take timeouts in whole
 	/// milliseconds, so an infinite timeout becomes the longest that they accept. Mono's duplex client
 	/// takes a reply only under an action of the contract's messages, so a fault would never reach the
-	/// caller: service endpoints send it back under the reply action of its request. Elsewhere the
-	/// named pipes are used.
+	/// caller: service endpoints send it back under the reply action of its request. Mono never raises
+	/// <see cref="OperationContext.OperationCompleted"/>: service endpoints raise it as the reply goes
+	/// out. The service side of a duplex channel gets the layer <see cref="MonoCallbackReplies"/>.
+	/// Elsewhere the named pipes are used.
 	/// </summary>
 	public static class MonoTransport
 	{
@@ -36,7 +39,7 @@ namespace Nordeno.PluginSystem
 			}
 		}
 
-		public static NetTcpBinding CreateBinding(NetNamedPipeBinding pipeBinding)
+		public static Binding CreateBinding(NetNamedPipeBinding pipeBinding)
 		{
 			var binding = new NetTcpBinding(SecurityMode.None)
 			{
@@ -46,7 +49,9 @@ namespace Nordeno.PluginSystem
 				SendTimeout = Limit(pipeBinding.SendTimeout)
 			};
 			binding.ReaderQuotas.MaxStringContentLength = pipeBinding.ReaderQuotas.MaxStringContentLength;
-			return binding;
+			var custom = new CustomBinding(binding);
+			custom.Elements.Insert(0, new MonoCallbackReplies());
+			return custom;
 		}
 
 		private static TimeSpan Limit(TimeSpan timeout)
@@ -64,13 +69,13 @@ namespace Nordeno.PluginSystem
 		{
 			if (IsActive)
 			{
-				endpoint.Behaviors.Add(new FaultReplyBehavior());
+				endpoint.Behaviors.Add(new ReplyBehavior());
 			}
 
 			return endpoint;
 		}
 
-		private sealed class FaultReplyBehavior : IEndpointBehavior, IDispatchMessageInspector
+		private sealed class ReplyBehavior : IEndpointBehavior, IDispatchMessageInspector
 		{
 			void IEndpointBehavior.ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
 			{
@@ -99,6 +104,12 @@ namespace Nordeno.PluginSystem
 				if (reply != null && reply.IsFault)
 				{
 					reply.Headers.Action = correlationState + "Response";
+				}
+
+				var completed = (EventHandler)typeof(OperationContext).GetField("OperationCompleted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(OperationContext.Current);
+				if (completed != null)
+				{
+					completed(OperationContext.Current, EventArgs.Empty);
 				}
 			}
 		}

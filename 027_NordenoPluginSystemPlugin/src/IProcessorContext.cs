@@ -1,0 +1,10 @@
+namespace Nordeno.PluginSystem.Plugin
+{
+	using System;
+
+
+	public interface IProcessorContext
+	{
+		Guid ProcessorId { get; }
+	}
+}
