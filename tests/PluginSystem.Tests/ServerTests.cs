@@ -16,22 +16,6 @@ namespace PluginSystem.Tests
 {
     public class ServerTests : IDisposable
     {
-        private sealed class TestConfiguration : ServerConfiguration, IDisposable
-        {
-            private readonly StorageFileSystem _storage;
-            public readonly List<PluginRegistrationCard> Pending = new List<PluginRegistrationCard>();
-
-            public TestConfiguration(string storageDirectory)
-            {
-                _storage = new StorageFileSystem(storageDirectory);
-            }
-
-            public override IEnumerable<PluginRegistrationCard> GetPluginsPendingRegistration() { return Pending; }
-            public override string InstallationDirectory { get { return "."; } }
-            public override IStorage Storage { get { return _storage; } }
-            public void Dispose() { _storage.Dispose(); }
-        }
-
         [CallbackBehavior(UseSynchronizationContext = false, ConcurrencyMode = ConcurrencyMode.Multiple)]
         private sealed class Subscriber : IServiceCallback
         {
@@ -51,9 +35,13 @@ namespace PluginSystem.Tests
         private readonly string _directory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string _storageDirectory;
 
+        private static int _tests;
+
         public ServerTests()
         {
-            Environment.SetEnvironmentVariable("NORDENO_PLUGINSYSTEM_PORT", "18730");
+            // Each test on ports of its own: under Mono a service host closes slowly after another
+            // on its port.
+            Environment.SetEnvironmentVariable("NORDENO_PLUGINSYSTEM_PORT", (18000 + 10 * ++_tests).ToString());
             _storageDirectory = Path.Combine(_directory, "storage");
             Directory.CreateDirectory(_directory);
         }
@@ -75,7 +63,7 @@ namespace PluginSystem.Tests
         {
             var id = Guid.NewGuid();
             var subscriber = new Subscriber();
-            using (var configuration = new TestConfiguration(_storageDirectory))
+            using (var configuration = new TestServerConfiguration(_storageDirectory))
             using (var launcher = new ServiceLauncher(configuration))
             {
                 launcher.Start();
@@ -105,7 +93,7 @@ namespace PluginSystem.Tests
         [Fact]
         public void AnInvalidDefinitionOrAnUnknownIdReachTheClientAsServiceFaults()
         {
-            using (var configuration = new TestConfiguration(_storageDirectory))
+            using (var configuration = new TestServerConfiguration(_storageDirectory))
             using (var launcher = new ServiceLauncher(configuration))
             {
                 launcher.Start();
@@ -124,14 +112,14 @@ namespace PluginSystem.Tests
         public void APendingRegistrationIsImportedAtStartAndKeptAcrossARestart()
         {
             var id = Guid.NewGuid();
-            using (var configuration = new TestConfiguration(_storageDirectory))
+            using (var configuration = new TestServerConfiguration(_storageDirectory))
             using (var launcher = new ServiceLauncher(configuration))
             {
                 configuration.Pending.Add(new PluginRegistrationCard { PluginId = id, PluginDefinitionPath = PluginDefinitionTests.WriteDefinition(_directory, id, "Pending", "/opt/pending.dll") });
                 launcher.Start();
             }
 
-            using (var configuration = new TestConfiguration(_storageDirectory))
+            using (var configuration = new TestServerConfiguration(_storageDirectory))
             using (var launcher = new ServiceLauncher(configuration))
             {
                 launcher.Start();

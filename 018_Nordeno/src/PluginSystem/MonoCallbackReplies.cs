@@ -80,6 +80,7 @@ namespace Nordeno.PluginSystem
 			private readonly ConcurrentDictionary<UniqueId, BlockingCollection<Message>> _pending = new ConcurrentDictionary<UniqueId, BlockingCollection<Message>>();
 			private readonly BlockingCollection<Message> _requests = new BlockingCollection<Message>();
 			private readonly Func<TimeSpan, Tuple<bool, Message>> _tryReceive;
+			private readonly Action<TimeSpan> _close;
 			private Exception _error;
 
 			/// <summary>
@@ -92,6 +93,7 @@ namespace Nordeno.PluginSystem
 				: base(manager)
 			{
 				_inner = inner;
+				_close = OnClose;
 				_tryReceive = timeout =>
 				{
 					Message message;
@@ -229,12 +231,27 @@ namespace Nordeno.PluginSystem
 			public IDuplexSession Session { get { return _inner.Session; } }
 			public override T GetProperty<T>() { return _inner.GetProperty<T>(); }
 			protected override void OnOpen(TimeSpan timeout) { _inner.Open(timeout); }
-			protected override void OnClose(TimeSpan timeout) { _inner.Close(timeout); }
 			protected override void OnAbort() { _inner.Abort(); }
 			protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state) { return _inner.BeginOpen(timeout, callback, state); }
 			protected override void OnEndOpen(IAsyncResult result) { _inner.EndOpen(result); }
-			protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state) { return _inner.BeginClose(timeout, callback, state); }
-			protected override void OnEndClose(IAsyncResult result) { _inner.EndClose(result); }
+			protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state) { return _close.BeginInvoke(timeout, callback, state); }
+			protected override void OnEndClose(IAsyncResult result) { _close.EndInvoke(result); }
+
+			/// <summary>
+			/// A session that has ended on the other side is aborted: Mono would wait for an answer
+			/// from the peer that has gone.
+			/// </summary>
+			protected override void OnClose(TimeSpan timeout)
+			{
+				if (_requests.IsCompleted)
+				{
+					_inner.Abort();
+				}
+				else
+				{
+					_inner.Close(timeout);
+				}
+			}
 		}
 	}
 }
