@@ -92,7 +92,7 @@ namespace Nordeno.PluginSystem.Agent
         /// <summary>
         /// Map of monitors.
         /// </summary>
-        private readonly ConcurrentDictionary<IServiceCallback, OperationMonitor> _monitors = new ConcurrentDictionary<IServiceCallback, OperationMonitor>();
+        private readonly ConcurrentDictionary<IServiceCallback, OperationMonitor> _monitors = new ConcurrentDictionary<IServiceCallback, OperationMonitor>(new ReferenceComparer<IServiceCallback>());
 
         /// <summary>
         /// A serial task executor that notifies monitors of property changes.

@@ -82,6 +82,9 @@ namespace Nordeno.PluginSystem.Util
                 _commands[Command.AddPlugin] = AddPlugin;
                 _commands[Command.RemovePlugin] = RemovePlugin;
                 _commands[Command.GetOperation] = GetOperation;
+                _commands[Command.CancelOperation] = CancelOperation;
+                _commands[Command.SuspendOperation] = SuspendOperation;
+                _commands[Command.ResumeOperation] = ResumeOperation;
             }
         }
 
@@ -129,7 +132,7 @@ namespace Nordeno.PluginSystem.Util
                 Console.WriteLine(
                     "{0} operation(s) found under session #{1} where:",
                     operations.Count(),
-                    Process.GetCurrentProcess().SessionId);
+                    System.Diagnostics.Process.GetCurrentProcess().SessionId);
 
                 Console.WriteLine("  {0} failed.", failed);
                 Console.WriteLine("  {0} canceled.", canceled);
@@ -237,6 +240,38 @@ namespace Nordeno.PluginSystem.Util
                     }
                 }
             }
+        }
+
+        private static void CancelOperation(CommandLine commandLine)
+        {
+            UpdateOperations(commandLine, "Canceling", "canceled", operation => operation.Cancel());
+        }
+
+        private static void SuspendOperation(CommandLine commandLine)
+        {
+            UpdateOperations(commandLine, "Suspending", "suspended", operation => operation.Suspend());
+        }
+
+        private static void ResumeOperation(CommandLine commandLine)
+        {
+            UpdateOperations(commandLine, "Resuming", "resumed", operation => operation.Resume());
+        }
+
+        private static void UpdateOperations(CommandLine commandLine, string doing, string done, Action<Operation> update)
+        {
+            using (PluginManager manager = new PluginManager())
+            {
+                IEnumerable<Operation> operations = commandLine.AllOperations
+                    ? manager.Operations
+                    : new[] { Utilities.GetOperationById(manager, commandLine.OperationId) };
+
+                foreach (var operation in operations)
+                {
+                    Console.WriteLine("{0} {1}...", doing, operation.Id);
+                    update(operation);
+                }
+            }
+            Console.WriteLine("Operation(s) {0} successfully.", done);
         }
 
         private static int Main(string[] args)

@@ -17,7 +17,7 @@ namespace Nordeno.PluginSystem.Server
     {
         private readonly ServerConfiguration _configuration;
         private readonly ConcurrentDictionary<Guid, PluginDefinition> _plugins = new ConcurrentDictionary<Guid, PluginDefinition>();
-        private readonly ConcurrentDictionary<IServiceCallback, bool> _subscribers = new ConcurrentDictionary<IServiceCallback, bool>();
+        private readonly ConcurrentDictionary<IServiceCallback, bool> _subscribers = new ConcurrentDictionary<IServiceCallback, bool>(new ReferenceComparer<IServiceCallback>());
 
         public ServerService(ServerConfiguration configuration)
         {

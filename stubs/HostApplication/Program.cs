@@ -43,7 +43,9 @@ namespace HostApplication
                 return 2;
             }
 
-            return new Program(Path.GetFullPath(args[1])).Run(Guid.Parse(args[0]), Path.GetFullPath(args[2]));
+            // The channel ends with the process, after the reply to the last notification.
+            Environment.Exit(new Program(Path.GetFullPath(args[1])).Run(Guid.Parse(args[0]), Path.GetFullPath(args[2])));
+            return 0;
         }
 
         private int Run(Guid processorId, string outputDirectory)
@@ -72,7 +74,6 @@ namespace HostApplication
             _operationId = _client.Channel.AddOperation(new AddOperationRequest { Properties = properties }).OperationId;
             Console.WriteLine("Operation {0} added.", _operationId);
 
-            // The channel ends with the process, after the reply to the last notification.
             _completed.WaitOne();
             Directory.Delete(inputDirectory, true);
             return _exitCode;

@@ -35,6 +35,41 @@ namespace PluginSystem.Tests
             _agent.Start();
         }
 
+        public string NewDirectory()
+        {
+            var path = Path.Combine(Directory, Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>
+        /// Runs a program of the output folder, handing each line it prints to the caller.
+        /// </summary>
+        public static int Run(string program, Action<string> onLine, string[] args, string temporaryDirectory = null)
+        {
+            var startInfo = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program), String.Join(" ", args.Select(a => "\"" + a + "\"")))
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            if (temporaryDirectory != null)
+            {
+                startInfo.EnvironmentVariables["TMPDIR"] = temporaryDirectory;
+            }
+
+            using (var process = System.Diagnostics.Process.Start(startInfo))
+            {
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null)
+                {
+                    onLine(line);
+                }
+
+                Assert.True(process.WaitForExit(60000));
+                return process.ExitCode;
+            }
+        }
+
         public void Dispose()
         {
             _agent.Dispose();
@@ -111,7 +146,13 @@ namespace PluginSystem.Tests
         }
     }
 
-    public class AgentTests : IClassFixture<PluginSystemFixture>
+    [CollectionDefinition("Plug-in system")]
+    public class PluginSystemCollection : ICollectionFixture<PluginSystemFixture>
+    {
+    }
+
+    [Collection("Plug-in system")]
+    public class AgentTests
     {
         private static readonly Guid ProgressTest = new Guid("712D0A47-C0AD-4E88-8970-13A2BBA9FE42");
         private static readonly Guid IOTest = new Guid("FAA26331-C4D2-494C-8854-D4101827DA8B");
@@ -124,32 +165,12 @@ namespace PluginSystem.Tests
 
         private string NewDirectory()
         {
-            var path = Path.Combine(_fixture.Directory, Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
+            return _fixture.NewDirectory();
         }
 
-        /// <summary>
-        /// Runs the host application's stand-in, handing each line it prints to the caller.
-        /// </summary>
         private static int RunHostApplication(Action<string> onLine, params string[] args)
         {
-            var startInfo = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostApplication.exe"), String.Join(" ", args.Select(a => "\"" + a + "\"")))
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true
-            };
-            using (var process = System.Diagnostics.Process.Start(startInfo))
-            {
-                string line;
-                while ((line = process.StandardOutput.ReadLine()) != null)
-                {
-                    onLine(line);
-                }
-
-                Assert.True(process.WaitForExit(60000));
-                return process.ExitCode;
-            }
+            return PluginSystemFixture.Run("HostApplication.exe", onLine, args);
         }
 
         [Fact]

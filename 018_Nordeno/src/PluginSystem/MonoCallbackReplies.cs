@@ -39,6 +39,20 @@ namespace Nordeno.PluginSystem
 			return (IChannelListener<TChannel>)(object)new Listener(context.BuildInnerChannelListener<IDuplexSessionChannel>());
 		}
 
+		/// <summary>
+		/// Mono makes a service channel for each request, which is also the callback channel that a
+		/// service keeps for its caller, and closes none of them: each is aborted when its session
+		/// ends, so that the service hears of it.
+		/// </summary>
+		public static void EndWithSession(IContextChannel requestChannel)
+		{
+			var session = requestChannel.GetProperty<Channel>();
+			if (session != null)
+			{
+				session.Closed += delegate { requestChannel.Abort(); };
+			}
+		}
+
 		private sealed class Listener : ChannelListenerBase<IDuplexSessionChannel>
 		{
 			private readonly IChannelListener<IDuplexSessionChannel> _inner;
@@ -79,6 +93,7 @@ namespace Nordeno.PluginSystem
 			private readonly IDuplexSessionChannel _inner;
 			private readonly ConcurrentDictionary<UniqueId, BlockingCollection<Message>> _pending = new ConcurrentDictionary<UniqueId, BlockingCollection<Message>>();
 			private readonly BlockingCollection<Message> _requests = new BlockingCollection<Message>();
+			private readonly CancellationTokenSource _ended = new CancellationTokenSource();
 			private readonly Func<TimeSpan, Tuple<bool, Message>> _tryReceive;
 			private readonly Action<TimeSpan> _close;
 			private Exception _error;
@@ -136,6 +151,7 @@ namespace Nordeno.PluginSystem
 				finally
 				{
 					_requests.CompleteAdding();
+					_ended.Cancel();
 				}
 			}
 
@@ -161,8 +177,20 @@ namespace Nordeno.PluginSystem
 				}
 
 				Message message;
-				var received = reply.TryTake(out message, timeout > Longest ? Longest : timeout);
-				_pending.TryRemove(awaited, out reply);
+				bool received;
+				try
+				{
+					received = reply.TryTake(out message, (int)(timeout > Longest ? Longest : timeout).TotalMilliseconds, _ended.Token);
+				}
+				catch (OperationCanceledException)
+				{
+					throw new CommunicationObjectAbortedException("The session ended before the reply to the callback.");
+				}
+				finally
+				{
+					_pending.TryRemove(awaited, out reply);
+				}
+
 				if (!received)
 				{
 					throw new TimeoutException("No reply to the callback within " + timeout + ".");
@@ -229,7 +257,7 @@ namespace Nordeno.PluginSystem
 			public EndpointAddress RemoteAddress { get { return _inner.RemoteAddress; } }
 			public Uri Via { get { return _inner.Via; } }
 			public IDuplexSession Session { get { return _inner.Session; } }
-			public override T GetProperty<T>() { return _inner.GetProperty<T>(); }
+			public override T GetProperty<T>() { return this as T ?? _inner.GetProperty<T>(); }
 			protected override void OnOpen(TimeSpan timeout) { _inner.Open(timeout); }
 			protected override void OnAbort() { _inner.Abort(); }
 			protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state) { return _inner.BeginOpen(timeout, callback, state); }

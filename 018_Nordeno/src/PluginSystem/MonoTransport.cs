@@ -18,7 +18,8 @@ namespace Nordeno.PluginSystem
 	/// takes a reply only under an action of the contract's messages, so a fault would never reach the
 	/// caller: service endpoints send it back under the reply action of its request. Mono never raises
 	/// <see cref="OperationContext.OperationCompleted"/>: service endpoints raise it as the reply goes
-	/// out. The service side of a duplex channel gets the layer <see cref="MonoCallbackReplies"/>.
+	/// out. The service side of a duplex channel gets the layer <see cref="MonoCallbackReplies"/>,
+	/// which also closes the callback channels of a session that has ended.
 	/// Elsewhere the named pipes are used.
 	/// </summary>
 	public static class MonoTransport
@@ -96,6 +97,7 @@ namespace Nordeno.PluginSystem
 
 			object IDispatchMessageInspector.AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
 			{
+				MonoCallbackReplies.EndWithSession(OperationContext.Current.Channel);
 				return request.Headers.Action;
 			}
 
