@@ -66,7 +66,7 @@ namespace LicenseArchitectureNet
     public interface ILicenseCheck : IDisposable
     {
         ErrorCode CheckLicense(string name, string version, CheckType type);
-        IReadOnlyDictionary<string, ErrorCode> CheckLicenses(IReadOnlyDictionary<string, string> licenses, CheckType type);
+        IReadOnlyDictionary<string, ErrorCode> CheckLicenses(IReadOnlyDictionary<string, string> licenses, CheckType type = CheckType.CHECK);
 
         ErrorCode ReleaseLicense(string name, string version);
         ErrorCode ReleaseLicenses(IReadOnlyDictionary<string, string> licenses);
@@ -102,20 +102,20 @@ namespace LicenseArchitectureNet
         /// </summary>
         /// <param name="licenseSource"> Source of license that is determined by plugin type. For the local plugin this is path to the directory, for the remote plugin this is a path to the file on a remote server or network share. </param>
         /// <returns>Returns a success code if license was found and added, else an error code.</returns>
-        ErrorCode AddLicense(string licenseSource, string serverUrl);
+        ErrorCode AddLicense(string licenseSource, string serverUrl = null);
 
         /// <summary>
         /// Returns system id and success/fail code.
         /// </summary>
-        Tuple<string, ErrorCode> GetSystemUniqueID(string serverUrl);
+        Tuple<string, ErrorCode> GetSystemUniqueID(string serverUrl = null);
 
         /// <summary>
         /// Download and adds a *.lic file at the specified address, targeting the web-request endpoint for this server.
         /// </summary>
         /// <param name="activationKey">Actual data to be passed with web-request.</param>
         /// <param name="webRequestUrl">Relative or absolute URL.</param>
-        /// <param name="serverUrl">Must be a valid URL for a valid existing server.</param>
-        ErrorCode RequestLicense(string activationKey, string webRequestUrl, string serverUrl);
+        /// <param name="serverUrl">Must be a valid URL for a valid existing server; none means the plugin's own.</param>
+        ErrorCode RequestLicense(string activationKey, string webRequestUrl, string serverUrl = null);
 
         /// <summary>
         /// If server already registered for some external storage (like local or remote for example) will do nothing.
@@ -139,7 +139,7 @@ namespace LicenseArchitectureNet
         /// Method is applied to server, so will return actual server state.
         /// If you need to get plugin content you must apply this method to it, not server, because plugin state can differ from actual one.
         /// </summary>
-        Tuple<IList<LicenseModule>, ErrorCode> GetLicensesList(string serverUrl);
+        Tuple<IList<LicenseModule>, ErrorCode> GetLicensesList(string serverUrl = null);
 
         /// <summary>
         /// Returns version of a server with a name assembly name component put in here.
@@ -149,7 +149,14 @@ namespace LicenseArchitectureNet
         /// <summary>
         /// Checks up is it possible to operate with licenses.
         /// </summary>
-        Tuple<bool, ErrorCode> IsClockTamperingDetected(string serverUrl);
+        Tuple<bool, ErrorCode> IsClockTamperingDetected(string serverUrl = null);
+    }
+
+    /// <summary>
+    /// Notifications of a plugin to its host.
+    /// </summary>
+    public interface ILicenseCallbacks
+    {
     }
 
     /// <summary>

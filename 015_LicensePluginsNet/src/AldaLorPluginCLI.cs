@@ -18,6 +18,25 @@ namespace LicensePluginsNet
         unsafe LicensePluginWrapper* mp_native;
         ~AldaLorPluginCLI() { Dispose(false); }
 
+        internal unsafe AldaLorPluginCLI()
+        {
+            mp_native = LicensePluginWrapper.Create("AldaLor");
+            mp_license_check = new LicenseCheckCLI("AldaLor");
+            mp_license_management = new LicenseManagementCLI("AldaLor");
+            mp_license_counter_check = new LicenseCounterCheckCLI("AldaLor");
+        }
+
+        unsafe void ReleaseNative()
+        {
+            if (mp_native != null)
+            {
+                LicensePluginWrapper.Delete(mp_native);
+                mp_native = null;
+            }
+        }
+
+        public virtual ILicenseCallbacks GetCallbacksInterface() { return null; }
+
         private void Destroy()
         {
             this.ReleaseNative();

@@ -16,6 +16,28 @@ namespace LicensePluginsNet
         unsafe LicensePluginWrapper* mp_plugin;
         ~FlexNetPublisherPluginCLI() { Dispose(false); }
 
+        internal unsafe FlexNetPublisherPluginCLI()
+        {
+            mp_plugin = LicensePluginWrapper.Create("FlexNetPublisher");
+            mp_license_check = new LicenseCheckCLI("FlexNetPublisher");
+            mp_license_management = new LicenseManagementCLI("FlexNetPublisher");
+        }
+
+        unsafe void ReleaseNative()
+        {
+            if (mp_plugin != null)
+            {
+                LicensePluginWrapper.Delete(mp_plugin);
+                mp_plugin = null;
+            }
+        }
+
+        /// <summary>
+        /// FlexNet Publisher has no floating counters.
+        /// </summary>
+        public virtual ILicenseCounterCheck GetLicenseCounterInterface() { return null; }
+        public virtual ILicenseCallbacks GetCallbacksInterface() { return null; }
+
         private void Destroy()
         {
             this.ReleaseNative();

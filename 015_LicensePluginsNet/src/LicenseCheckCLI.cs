@@ -3,15 +3,62 @@
  * Dispose or, when Dispose is never called, from the finalizer; both paths end in ReleaseNative.
  */
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using LicenseArchitectureNet;
 
 namespace LicensePluginsNet
 {
-    partial class LicenseCheckCLI : IDisposable
+    partial class LicenseCheckCLI : ILicenseCheck, IAldaLorCheck
     {
         protected unsafe LicensePluginWrapper* mp_native;
         ~LicenseCheckCLI() { Dispose(false); }
+
+        internal unsafe LicenseCheckCLI(string i_plugin)
+        {
+            mp_native = LicensePluginWrapper.Create(i_plugin);
+        }
+
+        unsafe void ReleaseNative()
+        {
+            if (mp_native != null)
+            {
+                LicensePluginWrapper.Delete(mp_native);
+                mp_native = null;
+            }
+        }
+
+        unsafe ErrorCode Call(string i_function)
+        {
+            return NativeCall.Run(mp_native, i_function);
+        }
+
+        public ErrorCode CheckLicense(string name, string version, CheckType type) { return Call("CheckLicense"); }
+
+        public IReadOnlyDictionary<string, ErrorCode> CheckLicenses(IReadOnlyDictionary<string, string> licenses, CheckType type)
+        {
+            return licenses.ToDictionary(l => l.Key, l => CheckLicense(l.Key, l.Value, type));
+        }
+
+        public ErrorCode ReleaseLicense(string name, string version) { return Call("ReleaseLicense"); }
+        public ErrorCode ReleaseLicenses(IReadOnlyDictionary<string, string> licenses) { return Call("ReleaseLicenses"); }
+        public ErrorCode ResetLicenses() { return Call("ResetLicenses"); }
+        public ErrorCode ResetLicense(string name, string version) { return Call("ResetLicense"); }
+        public ErrorCode RefreshState() { return Call("RefreshState"); }
+        public Tuple<DateTime, ErrorCode> GetEndDate(string name, string version) { return Tuple.Create(DateTime.MinValue, Call("GetEndDate")); }
+        public Tuple<string, ErrorCode> GetCustomProperty(string name, string version, string propertyName) { return Tuple.Create((string)null, Call("GetCustomProperty")); }
+
+        /// <summary>
+        /// The checked modules found local or floating; none while no licence is found.
+        /// </summary>
+        public IDictionary<ModuleCheckKey, ModuleCheckProperties> GetCheckedModuleProperties()
+        {
+            return new Dictionary<ModuleCheckKey, ModuleCheckProperties>();
+        }
+
+        public bool GetModuleUseRemoteServers(string id, string version) { return Call("GetModuleUseRemoteServers").IsSuccess(); }
+        public void SetModuleUseRemoteServers(string id, string version, bool use) { Call("SetModuleUseRemoteServers"); }
 
         private void Destroy()
         {

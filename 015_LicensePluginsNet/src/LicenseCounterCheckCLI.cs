@@ -11,6 +11,30 @@ namespace LicensePluginsNet
     partial class LicenseCounterCheckCLI : ILicenseCounterCheck
     {
         unsafe LicensePluginWrapper* mp_native;
+
+        internal unsafe LicenseCounterCheckCLI(string i_plugin)
+        {
+            mp_native = LicensePluginWrapper.Create(i_plugin);
+        }
+
+        unsafe void ReleaseNative()
+        {
+            if (mp_native != null)
+            {
+                LicensePluginWrapper.Delete(mp_native);
+                mp_native = null;
+            }
+        }
+
+        unsafe ErrorCode Call(string i_function)
+        {
+            return NativeCall.Run(mp_native, i_function);
+        }
+
+        public ErrorCode UpdateCounter(string name, string version, long value) { return Call("UpdateCounter"); }
+        public Tuple<long, ErrorCode> GetCounterValue(string name, string version) { return Tuple.Create(0L, Call("GetCounterValue")); }
+        public Tuple<DateTime, ErrorCode> GetEndDate(string name, string version) { return Tuple.Create(DateTime.MinValue, Call("GetEndDate")); }
+
         /// <summary>
         /// Passing false tells Dispose that it is running from the finalizer; here both values end
         /// in ReleaseNative.

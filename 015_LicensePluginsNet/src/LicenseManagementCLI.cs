@@ -4,13 +4,43 @@
  * caller never disposes.
  */
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using LicenseArchitectureNet;
 
 namespace LicensePluginsNet
 {
-    partial class LicenseManagementCLI : IDisposable
+    partial class LicenseManagementCLI : ILicenseManagement
     {
+        internal unsafe LicenseManagementCLI(string i_plugin)
+        {
+            mp_native = LicensePluginWrapper.Create(i_plugin);
+        }
+
+        unsafe void ReleaseNative()
+        {
+            if (mp_native != null)
+            {
+                LicensePluginWrapper.Delete(mp_native);
+                mp_native = null;
+            }
+        }
+
+        unsafe ErrorCode Call(string i_function)
+        {
+            return NativeCall.Run(mp_native, i_function);
+        }
+
+        public ErrorCode AddLicense(string licenseSource, string serverUrl) { return Call("AddLicense"); }
+        public Tuple<string, ErrorCode> GetSystemUniqueID(string serverUrl) { return Tuple.Create((string)null, Call("GetSystemUniqueID")); }
+        public ErrorCode RequestLicense(string activationKey, string webRequestUrl, string serverUrl) { return Call("RequestLicense"); }
+        public ErrorCode AddServer(string serverUrl) { return Call("AddServer"); }
+        public Tuple<IList<string>, ErrorCode> GetServersList() { return Tuple.Create((IList<string>)new List<string>(), Call("GetServersList")); }
+        public ErrorCode DeleteServer(string serverUrl) { return Call("DeleteServer"); }
+        public Tuple<IList<LicenseModule>, ErrorCode> GetLicensesList(string serverUrl) { return Tuple.Create((IList<LicenseModule>)new List<LicenseModule>(), Call("GetLicensesList")); }
+        public Tuple<string, ErrorCode> GetServerVersion(string serverUrl) { return Tuple.Create((string)null, Call("GetServerVersion")); }
+        public Tuple<bool, ErrorCode> IsClockTamperingDetected(string serverUrl) { return Tuple.Create(false, Call("IsClockTamperingDetected")); }
+
         /// <summary>
         /// The garbage collector does not track this pointer, so the native object is freed by the
         /// release path here and not by the collector.

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace NorraVio
 {
-    class Archive
+    class MfcArchive
     {
         protected BinaryWriter writer;
         protected BinaryReader reader;
@@ -12,7 +12,7 @@ namespace NorraVio
 
         const int m_Index = 0;
 
-        public Archive(Stream _stream, ArchiveOp _op)
+        public MfcArchive(Stream _stream, ArchiveOp _op)
         {
             op = _op;
             if (_op == ArchiveOp.load)

@@ -15,7 +15,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using NorraVio.Exceptions;
-using ZenlaVanNamespace;
+using ZenlaVan;
 
 namespace NorraVio
 {
@@ -1498,7 +1498,7 @@ namespace NorraVio
         private bool _IsLicenseError(int i_result)
         {
             // Compares only the upper 16 bits of the code with the license-error category.
-            return (i_result & 0xFFFF0000L) == (int)LicenseError.LICENSE_ERROR;
+            return (i_result & 0xFFFF0000L) == (int)LicenseErrors.LICENSE_ERROR;
         }
 
         /// <summary>

@@ -1,7 +1,15 @@
 using System;
 
 namespace ZenlaVan
-{	    
+{
+    /// <summary>
+    /// An object that a SAX persist helper reads into.
+    /// </summary>
+    public interface ISaxReference
+    {
+    }
+
+
     public class ISaxPersist{	    
 	    public virtual bool HandleTag(string i_tag, MSaxReader i_reader){ return false;	}
         public virtual void HandleEndTag(string i_endTag){}	   	    

@@ -48,7 +48,7 @@ namespace ZenlaVan
         	
 	        MemoryStream memStreamOut = new MemoryStream();
             bool b_found_file = false;
-			foreach (ZipEntry e in ZipFile.Read(memStreamIn.GetBuffer()))
+			foreach (ZipEntry e in ZipFile.Read(new MemoryStream(memStreamIn.ToArray())))
 			{
 				if (e.FileName == inputFileNameToUnzip && !e.IsDirectory)
 				{
@@ -93,7 +93,7 @@ namespace ZenlaVan
 
 	        MemoryStream memStreamOut = new MemoryStream();
 	        MemoryStream memStreamOut1 = new MemoryStream();
-			foreach (ZipEntry e in ZipFile.Read(memStreamIn.GetBuffer()))
+			foreach (ZipEntry e in ZipFile.Read(new MemoryStream(memStreamIn.ToArray())))
 			{
 				if (e.FileName == "blob_0000" && !e.IsDirectory)
 				{
