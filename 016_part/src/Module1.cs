@@ -11,6 +11,11 @@ using TraceValue = Statistic.TraceValue;
 
 internal unsafe partial class Module1
 {
+    internal static string ManagedStringFromWide(std.WideString* i_string)
+    {
+        return new string(i_string->Characters, 0, i_string->Length);
+    }
+
     internal static string ComputeUserMachineId(string ip_bios_id)
     {
         SHA1CryptoServiceProvider _id = new SHA1CryptoServiceProvider();
