@@ -34,17 +34,17 @@ namespace AutomationModule.Helper
             _toast.NotifyUser(WrapText(message));
         }
 
-        public void ReportInfo(string message, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening, bool logButtonVisibility = false)
+        public void ReportInfo(string message, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening = null, bool logButtonVisibility = false)
         {
             ReportUser(message, buttonMessage, fileOrFolderOpening, logButtonVisibility, MessageBoxImage.Information);
         }
 
-        public void Warn(string warningMessage, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening, bool logButtonVisibility = false)
+        public void Warn(string warningMessage, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening = null, bool logButtonVisibility = false)
         {
             ReportUser(warningMessage, buttonMessage, fileOrFolderOpening, logButtonVisibility, MessageBoxImage.Warning);
         }
 
-        public void ReportError(string errorMessage, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening, bool logButtonVisibility = false)
+        public void ReportError(string errorMessage, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening = null, bool logButtonVisibility = false)
         {
             ReportUser(errorMessage, buttonMessage, fileOrFolderOpening, logButtonVisibility, MessageBoxImage.Error);
         }

@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using AutomationModule.Helper.Licensing;
+using Nordeno.PluginSystem.Plugin.Helper;
 using NorraVio;
 using NorraVio.Exceptions;
 using Xunit;
@@ -31,6 +35,20 @@ namespace Licensing.Tests
                 var error = Assert.Throws<LicenseManagerCommunicationException>(() => manager.Initialise());
                 Assert.Equal("License Transport Error = 80020002", error.Message);
             }
+        }
+
+        [Fact]
+        public void TheAutomationModuleLicenceCheckIsRefusedByTheServerAndLogged()
+        {
+            var logFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
+            var factory = Container.Create(c => c.AddSingleTon<ILicenseCheckerFactory, LicenseCheckerFactory>(), logFile, typeof(NorraVioTests).Assembly).Resolve<ILicenseCheckerFactory>();
+            using (new LicenseServer.Server())
+            {
+                Assert.False(factory.Create(LicenseCheckerType.Register).HasLicense());
+            }
+
+            Assert.Throws<NotImplementedException>(() => factory.Create(LicenseCheckerType.Product));
+            Assert.Contains("No valid licence is available.", File.ReadAllText(logFile));
         }
     }
 }

@@ -45,7 +45,7 @@ namespace AutomationModule.Helper.FavoriteScriptExecution
         /// Checks if the favorite script designed for the specific <see cref="iconId"/> is available and enabled.
         /// </summary>
         /// <returns>True if the script is available and enabled. Together with the ScriptDescription of the icon.</returns>
-        public async Task<(bool isPossible, ScriptDescription script)> IsFavoriteScriptExecutionPossible()
+        public async Task<(bool isPossible, ScriptDescription favoriteScriptDescription)> IsFavoriteScriptExecutionPossible()
         {
             if (!IsFavoriteScriptExecutionRequired())
             {

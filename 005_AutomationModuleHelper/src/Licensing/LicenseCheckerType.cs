@@ -4,6 +4,7 @@ namespace AutomationModule.Helper.Licensing
     {
         Product,
         ScriptImport,
-        Fake
+        Fake,
+        Register
     }
 }

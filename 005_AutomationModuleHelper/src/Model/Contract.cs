@@ -17,7 +17,7 @@ namespace AutomationModule.Helper.Model
 
         public string Type { get; set; }
 
-        internal bool HasInputValue { get; set; }
+        internal bool IsAssemblyIn { get; set; }
     }
 
     public class OutputModelFile

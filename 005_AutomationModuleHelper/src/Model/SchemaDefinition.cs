@@ -1,3 +1,4 @@
+using AutomationModule.Helper.Properties;
 using System;
 using System.Collections.Generic;
 

@@ -6,8 +6,8 @@ namespace AutomationModule.Helper.UiSync
     {
         string Title { get; }
         string Description { get; }
-        (string buttonDescription, Action clickAction)? AbuttonDescription { get; }
-        (string buttonDescription, Action clickAction)? BbuttonDescription { get; }
-        (string buttonDescription, Action clickAction)? CbuttonDescription { get; }
+        (string Description, Action ClickAction)? AbuttonDescription { get; }
+        (string Description, Action ClickAction)? BbuttonDescription { get; }
+        (string Description, Action ClickAction)? CbuttonDescription { get; }
     }
 }

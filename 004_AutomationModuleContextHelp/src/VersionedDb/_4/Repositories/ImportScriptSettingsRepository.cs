@@ -30,6 +30,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
 
         public async Task SetUserSettings(long scriptId, V2ScriptUserSettings settings)
         {
+            _context = _context.Recreate();
             var record = await _context.ImportedScriptSettings.Where(i => i.ImportedScriptId == scriptId)
                 .FirstOrDefaultAsync();
             record.ScriptPriority = settings.ScriptPriority;

@@ -27,6 +27,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
                 Name = script.Name,
                 FileName = script.FileName,
                 Version = script.Version,
+                CompatibilityVersion = script.CompatibilityVersion,
                 CreatedBy = script.CreatedBy,
                 Enabled = script.Enabled,
                 Description = script.Description,
@@ -55,6 +56,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
                 i.Name,
                 i.FileName,
                 i.Version,
+                i.CompatibilityVersion,
                 i.Id,
                 i.Enabled,
                 i.CreatedBy,
@@ -69,6 +71,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
                 Name = c.Name,
                 Id = c.Id,
                 Version = c.Version,
+                CompatibilityVersion = c.CompatibilityVersion,
                 FileName = c.FileName,
                 CreatedBy = c.CreatedBy,
                 Enabled = c.Enabled,
@@ -137,11 +140,13 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
         public async Task DeleteScript(long scriptId)
         {
             _taskToDo = null;
+            _context = _context.Recreate();
             await _context.RunScriptAsTransaction($"DELETE FROM ImportedScripts WHERE Id = {scriptId}");
         }
 
         public async Task<ScriptDescription> GetFavoriteScript(int priority)
         {
+            _context = _context.Recreate();
             var setting = await _context.ImportedScriptSettings.Include(s => s.ImportedScript).FirstOrDefaultAsync(s => s.ScriptPriority == priority);
             if (setting == null) return null;
             var script = setting.ImportedScript;
@@ -163,6 +168,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
 
         public async Task<ScriptDescription> GetScriptByGuidId(string guidId)
         {
+            _context = _context.Recreate();
             var result = await _context.ImportedScripts.FirstOrDefaultAsync(i => i.ScriptGuid == guidId);
             return result == null
                 ? null

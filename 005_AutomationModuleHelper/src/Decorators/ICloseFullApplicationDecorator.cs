@@ -1,0 +1,5 @@
+namespace AutomationModule.Helper.Decorators;
+
+public interface ICloseFullApplicationDecorator : IClosingDecorator
+{
+}

@@ -1,0 +1,17 @@
+namespace Nordeno.PluginSystem.Plugin.Helper.PluginApiCalls
+{
+	using System;
+
+	/// <summary>
+	/// The files of the operation that a plug-in runs.
+	/// </summary>
+	public interface IPluginFileManagement
+	{
+		void Initialize(Lazy<IProcessContext> processContext);
+
+		/// <summary>
+		/// The folder where the operation's output goes.
+		/// </summary>
+		string GetOutputDir();
+	}
+}
