@@ -1,10 +1,14 @@
 using System;
+using System.CodeDom.Compiler;
 using System.IO;
+using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using AutomationModule.Helper;
 using AutomationModule.Helper.PackageManagement;
 using AutomationModule.Helper.SchemaManagement;
 using AutomationModule.Helper.ScriptManagement;
+using Microsoft.CSharp;
 using Nordeno.PluginSystem.Plugin.Helper;
 using Xunit;
 
@@ -39,6 +43,7 @@ namespace AutomationModule.Tests
             _container = Container.Create(container =>
             {
                 container.AddSingleTon<IConfiguration>(new Configuration { CertificateThumbprints = new[] { AppConstants.CertificateThumbprintDebug, AppConstants.CertificateThumbprintRelease, AppConstants.CertificateThumbprintReleaseV2 } });
+                container.AddSingleTon<IPackageExtractor, PackageExtractor>();
                 container.AddSingleTon<IPackageValidator, PackageValidator>();
                 container.AddSingleTon<ISchemaManagerFactory, SchemaManagerFactory>();
                 container.AddSingleTon<IScriptOutputFiltering, ScriptOutputFiltering>();
@@ -90,6 +95,23 @@ namespace AutomationModule.Tests
             Assert.Equal(" 3 parts labelled" + Environment.NewLine + " labels.csv written", filtered.Info);
             Assert.Equal(" part 2 has no room for its label", filtered.Warning);
             Assert.Equal(string.Empty, filtered.Error);
+        }
+
+        [Fact]
+        public void APackageBuiltOnTheTemplateGivesItsFilesWithoutTheirCommonPrefix()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            File.WriteAllText(Path.Combine(folder, "LabelParts.label_parts.py"), "print('PY_RETURN [INFO] labelled')");
+            File.WriteAllText(Path.Combine(folder, "LabelParts.label_parts_def.json"), Definition);
+            var parameters = new CompilerParameters { OutputAssembly = Path.Combine(folder, "LabelParts.dll") };
+            parameters.ReferencedAssemblies.Add(typeof(PackageTemplate.Shared.Source).Assembly.Location);
+            parameters.EmbeddedResources.AddRange(Directory.GetFiles(folder));
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(parameters, "public class PackageContent : PackageTemplate.Shared.Source { }").Errors.HasErrors);
+
+            var files = _container.Resolve<IPackageExtractor>().Extract(parameters.OutputAssembly);
+
+            Assert.Equal(new[] { "label_parts.py", "label_parts_def.json" }, files.Keys.OrderBy(k => k));
+            Assert.Equal(Definition, Encoding.UTF8.GetString(files["label_parts_def.json"]));
         }
 
         [Fact]

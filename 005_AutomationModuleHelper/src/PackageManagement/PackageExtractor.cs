@@ -17,7 +17,7 @@ namespace AutomationModule.Helper.PackageManagement
                     Assembly.Load(File.ReadAllBytes(filePath))
                         .GetTypes()
                         .First(c => c.Name == "PackageContent"));
-            Dictionary<string, byte[]> value = instance.Content;
+            Dictionary<string, byte[]> value = instance.Files;
 
             if (value.Count >= 2)
             {
