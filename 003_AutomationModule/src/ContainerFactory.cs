@@ -13,7 +13,6 @@ namespace AutomationModule
     using AutomationModule.Helper.UiSync;
     using AutomationModule.Processors;
     using AutomationModule.Processors.Automation;
-    using AutomationModule.Processors.FavoriteScript;
     using AutomationModule.WindowFactories;
     using Nordeno.PluginSystem.Plugin.Helper;
     using Nordeno.PluginSystem.Plugin.Helper.PluginApiCalls;

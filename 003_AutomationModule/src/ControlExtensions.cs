@@ -61,7 +61,7 @@ namespace AutomationModule
                     ((NumericUpDownControl)c).Value = defaultvalue;
                     break;
                 case nameof(FileFolderDialogueControls):
-                    ((FileFolderDialogueControls)c).AtbTextBox.Text = $"{defaultValue}";
+                    ((FileFolderDialogueControls)c).Text.Text = $"{defaultValue}";
                     ((FileFolderDialogueControls)c).FullPath = $"{defaultValue}";
                     break;
             }
@@ -87,7 +87,7 @@ namespace AutomationModule
                     ((NumericUpDownControl)c).Value = TryParse(value);
                     break;
                 case nameof(FileFolderDialogueControls):
-                    ((FileFolderDialogueControls)c).AtbTextBox.Text = $"{value}";
+                    ((FileFolderDialogueControls)c).Text.Text = $"{value}";
                     ((FileFolderDialogueControls)c).FullPath = $"{value}";
                     break;
             }

@@ -207,10 +207,11 @@ namespace AutomationModule
                 },
                 new ProgressDialogSettings(
                     true,
-                    showReportsOutput: true,
-                    title: Resources.FavouriteScriptExecutorRunScriptExecutionOf,
-                    buttonsOpenSeparately: 2,
-                    buttonsOpenSeparatelyText: scriptDescription.FileName),
+                    true,
+                    false,
+                    Resources.FavouriteScriptExecutorRunScriptExecutionOf,
+                    2,
+                    scriptDescription.FileName),
                 ObserverAction,
                 null);
 

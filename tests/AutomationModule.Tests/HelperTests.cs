@@ -87,7 +87,7 @@ namespace AutomationModule.Tests
                 "PY_RETURN [INFO] 3 parts labelled",
                 "PY_RETURN [WARNING] part 2 has no room for its label",
                 "PY_RETURN [INFO] labels.csv written",
-                Constants.ErrorFromCmd + "PY_RETURN [ERROR] from the error stream",
+                Helper.Constants.ErrorFromCmd + "PY_RETURN [ERROR] from the error stream",
                 "PY_RETURN [ERROR] x");
 
             var filtered = _container.Resolve<IScriptOutputFiltering>().Filter(output);

@@ -1,6 +1,5 @@
 using AutomationModule.Helper;
 using AutomationModule.Helper.Model;
-using Ookii.Dialogs.Wpf;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Windows;
@@ -183,11 +182,11 @@ namespace AutomationModule.UserControls
 
             if (Type == SelectionType.Folder)
             {
-                VistaFolderBrowserDialog folderOutput = new VistaFolderBrowserDialog
+                var folderOutput = new System.Windows.Forms.FolderBrowserDialog
                 {
                     SelectedPath = FullPath
                 };
-                if (folderOutput.ShowDialog().GetValueOrDefault())
+                if (folderOutput.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     Text.Text = folderOutput.SelectedPath;
                     FullPath = folderOutput.SelectedPath;

@@ -11,7 +11,6 @@ using AutomationModule.Helper.ActionManagement;
 using AutomationModule.Helper.Decorators;
 using AutomationModule.Helper.FavoriteScriptExecution;
 using AutomationModule.Helper.Global;
-using AutomationModule.Helper.Helpers;
 using IFileOrFolderOpening = AutomationModule.Helper.ActionManagement.IFileOrFolderOpening;
 using LocalResources = AutomationModule.Helper.LocalResources;
 using Nordeno.PluginSystem.Plugin;

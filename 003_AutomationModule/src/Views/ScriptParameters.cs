@@ -8,7 +8,6 @@ using AutomationModule.Helper;
 using AutomationModule.Helper.ActionManagement;
 using AutomationModule.Helper.CommandExecution;
 using AutomationModule.Helper.Decorators;
-using AutomationModule.Helper.ManagerProvider;
 using AutomationModule.Helper.Model;
 using AutomationModule.Helper.SchemaManagement;
 using AutomationModule.Helper.ScriptManagement;
@@ -757,7 +756,7 @@ namespace AutomationModule.Views
 
                     Action writeActionBackedUp = () => { };
 
-                    magicsProgress = ProgressDialog.Create(this,
+                    magicsProgress = ProgressDialog.Start(this,
                         "Python script working...",
                         (BackgroundWorker bw, DoWorkEventArgs ea) =>
                         {

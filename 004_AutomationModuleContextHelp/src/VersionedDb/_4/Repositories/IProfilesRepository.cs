@@ -14,7 +14,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
     public interface IProfilesRepository
     {
         Task<long> SetUpProfile(ProfileToImport profileToImport, long scriptId);
-        Task UpdateProfileProperties(long profileId, bool? isDefault = null, bool? isFavorite = null, string name = null, DateTime? LastSelectionDate = null);
+        Task UpdateProfileProperties(long profileId, bool? isDefault = null, bool? isFavorite = null, string name = null, DateTime? lastSelectionDate = null);
         Task<FullProfileDescription> GetFullProfileDescription(long profileId);
         Task<FullProfileDescription> GetProfile(long scriptId, string name);
         Task<List<FullProfileDescription>> GetProfiles(long scriptId);
