@@ -9,17 +9,17 @@ namespace Nordeno.Licensing.RegistrationWizard.IO
         public static Configuration ReadFromFile(string filePath)
         {
             IReaderInput input = XML.Deserializer.DeserializeFromFile<IReaderInput>(filePath);
-            if (input.Plugins?.Length == 0)
+            if ((input.Plugins?.Length ?? 0) == 0)
             {
                 throw new ArgumentException("No plugins specified, at least one plugin expected");
             }
 
-            if (input.Plugins.Any(p => input.Licenses.Count(l => l.PluginID == p.ID) == 0))
+            if (input.Plugins.Any(p => (input.Licenses?.Count(l => l.PluginID == p.ID) ?? 0) == 0))
             {
                 throw new ArgumentException("At least one PluginLicenses section per plugin required");
             }
 
-            if (input.Licenses.Any(l => l.Licenses?.Length == 0))
+            if (input.Licenses.Any(l => (l.Licenses?.Length ?? 0) == 0))
             {
                 throw new ArgumentException("At least one License required per PluginLicenses section");
             }

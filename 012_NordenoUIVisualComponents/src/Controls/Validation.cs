@@ -42,6 +42,10 @@ namespace Nordeno.UI.VisualComponents.Controls
         Normal = 1,
         Success = 2,
         Unknown = 3,
-        Warning = 4
+        Warning = 4,
+        Good = 5,
+        Available = 6,
+        OK = 7,
+        Info = 8
     }
 }

@@ -1,0 +1,8 @@
+namespace Nordeno.Licensing.RegistrationWizard.IO
+{
+  internal enum LicenseRole
+  {
+    Default,
+    Main
+  }
+}
