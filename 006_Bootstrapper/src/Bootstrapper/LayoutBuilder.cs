@@ -116,6 +116,10 @@ namespace Bootstrapper
                         }
                     });
                 }
+                else
+                {
+                    this._director.Application.Engine.Plan(LaunchAction.Layout);
+                }
             }
             else
             {

@@ -26,10 +26,9 @@ namespace Bootstrapper
 				if (WinApi.SUCCEEDED(e.Status))
 				{
 					var action = this._director.GetPlanAction();
-					// Only these four actions are planned; any other action returned by
-					// GetPlanAction leaves the engine unplanned.
 					switch (action)
 					{
+						case LaunchAction.Install:
 						case LaunchAction.Modify:
 						case LaunchAction.Repair:
 						case LaunchAction.Uninstall:

@@ -55,6 +55,10 @@ namespace Bootstrapper
       this._execute(parameter);
     }
 
+    public void RaiseCanExecuteChanged() {
+      CommandManager.InvalidateRequerySuggested();
+    }
+
     #endregion // ICommand Members
   }
 

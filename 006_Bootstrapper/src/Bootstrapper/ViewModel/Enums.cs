@@ -3,7 +3,7 @@ namespace Bootstrapper.ViewModel
     public enum PackageState
     {
         Unknown,
-        Pending,
+        AppliedOrIgnored,
         InProcess,
         Processed,
         Failed,

@@ -216,5 +216,162 @@ namespace Bootstrapper.ViewModel
     {
       get { return this.NeedsRestart && !this.Canceling; }
     }
+
+    private string _errorMessage;
+
+    public string ErrorMessage
+    {
+      get { return this._errorMessage; }
+      set { this._errorMessage = value; this.RaisePropertyChanged(() => this.ErrorMessage); }
+    }
+
+    private bool _installed;
+
+    public bool Installed
+    {
+      get { return this._installed; }
+      set { this._installed = value; this.RaisePropertyChanged(() => this.Installed); }
+    }
+
+    private string _progressMessage;
+
+    public string ProgressMessage
+    {
+      get { return this._progressMessage; }
+      set { this._progressMessage = value; this.RaisePropertyChanged(() => this.ProgressMessage); }
+    }
+
+    private bool _configuring;
+
+    public bool Configuring
+    {
+      get { return this._configuring; }
+      set { this._configuring = value; this.RaisePropertyChanged(() => this.Configuring); }
+    }
+
+    private bool _createDesktopShortcutEnabled;
+
+    public bool CreateDesktopShortcutEnabled
+    {
+      get { return this._createDesktopShortcutEnabled; }
+      set { this._createDesktopShortcutEnabled = value; this.RaisePropertyChanged(() => this.CreateDesktopShortcutEnabled); }
+    }
+
+    private bool _createDesktopShortcut;
+
+    public bool CreateDesktopShortcut
+    {
+      get { return this._createDesktopShortcut; }
+      set { this._createDesktopShortcut = value; this.RaisePropertyChanged(() => this.CreateDesktopShortcut); }
+    }
+
+    private bool _createProgramMenuEntryEnabled;
+
+    public bool CreateProgramMenuEntryEnabled
+    {
+      get { return this._createProgramMenuEntryEnabled; }
+      set { this._createProgramMenuEntryEnabled = value; this.RaisePropertyChanged(() => this.CreateProgramMenuEntryEnabled); }
+    }
+
+    private bool _createProgramMenuEntry;
+
+    public bool CreateProgramMenuEntry
+    {
+      get { return this._createProgramMenuEntry; }
+      set { this._createProgramMenuEntry = value; this.RaisePropertyChanged(() => this.CreateProgramMenuEntry); }
+    }
+
+    private bool _createStartMenuEntryEnabled;
+
+    public bool CreateStartMenuEntryEnabled
+    {
+      get { return this._createStartMenuEntryEnabled; }
+      set { this._createStartMenuEntryEnabled = value; this.RaisePropertyChanged(() => this.CreateStartMenuEntryEnabled); }
+    }
+
+    private bool _createStartMenuEntry;
+
+    public bool CreateStartMenuEntry
+    {
+      get { return this._createStartMenuEntry; }
+      set { this._createStartMenuEntry = value; this.RaisePropertyChanged(() => this.CreateStartMenuEntry); }
+    }
+
+    private bool _launchApplicationEnabled;
+
+    public bool LaunchApplicationEnabled
+    {
+      get { return this._launchApplicationEnabled; }
+      set { this._launchApplicationEnabled = value; this.RaisePropertyChanged(() => this.LaunchApplicationEnabled); }
+    }
+
+    private string _launchApplicationName;
+
+    public string LaunchApplicationName
+    {
+      get { return this._launchApplicationName; }
+      set { this._launchApplicationName = value; this.RaisePropertyChanged(() => this.LaunchApplicationName); }
+    }
+
+    private bool _launchApplication;
+
+    public bool LaunchApplication
+    {
+      get { return this._launchApplication; }
+      set { this._launchApplication = value; this.RaisePropertyChanged(() => this.LaunchApplication); }
+    }
+
+    private bool _launchApplicationEnabled2;
+
+    public bool LaunchApplicationEnabled2
+    {
+      get { return this._launchApplicationEnabled2; }
+      set { this._launchApplicationEnabled2 = value; this.RaisePropertyChanged(() => this.LaunchApplicationEnabled2); }
+    }
+
+    private string _launchApplicationName2;
+
+    public string LaunchApplicationName2
+    {
+      get { return this._launchApplicationName2; }
+      set { this._launchApplicationName2 = value; this.RaisePropertyChanged(() => this.LaunchApplicationName2); }
+    }
+
+    private bool _launchApplication2;
+
+    public bool LaunchApplication2
+    {
+      get { return this._launchApplication2; }
+      set { this._launchApplication2 = value; this.RaisePropertyChanged(() => this.LaunchApplication2); }
+    }
+
+    private bool _proceeded;
+
+    /// <summary>Gets the packages of the plan, with their states.</summary>
+    public ObservableCollectionAndItems<Package> Packages { get; } = new ObservableCollectionAndItems<Package>();
+
+    /// <summary>Gets a command that starts applying the plan.</summary>
+    public System.Windows.Input.ICommand Proceed { get; private set; }
+
+    public event System.Action ProceedExecuted;
+
+    /// <summary>Gets a value indicating whether the plan is being applied: from Proceed until completion.</summary>
+    public bool Proceeding
+    {
+      get { return this._proceeded && !this.Completed; }
+    }
+
+    public Installation()
+    {
+      this.Proceed = new RelayCommand(_ =>
+      {
+        this._proceeded = true;
+        this.RaisePropertyChanged(() => this.Proceeding);
+        if (this.ProceedExecuted != null)
+        {
+          this.ProceedExecuted();
+        }
+      });
+    }
   }
 }

@@ -144,7 +144,7 @@ namespace Bootstrapper.ViewModel
 					}
 				}
 
-				this.Installation.Progress = 0;
+				this.Installation.ProgressPercentage = 0;
 				this.Installation.ProgressMessage = null;
 				this.Installation.Completed = true;
 
@@ -214,12 +214,12 @@ namespace Bootstrapper.ViewModel
 			_director.Application.Progress += (sender, e) => e.Result = this.Installation.Canceling ? Result.Cancel : Result.Ok;
 			_director.Application.CacheAcquireProgress += (sender, e) =>
 			{
-				DispatcherHelper.CheckInvokeOnUI(() => this.Installation.Progress = e.OverallPercentage);
+				DispatcherHelper.CheckInvokeOnUI(() => this.Installation.ProgressPercentage = e.OverallPercentage);
 				e.Result = this.Installation.Canceling ? Result.Cancel : Result.Ok;
 			};
 			_director.Application.ExecuteProgress += (sender, e) =>
 			{
-				DispatcherHelper.CheckInvokeOnUI(() => this.Installation.Progress = e.ProgressPercentage);
+				DispatcherHelper.CheckInvokeOnUI(() => this.Installation.ProgressPercentage = e.ProgressPercentage);
 				e.Result = this.Installation.Canceling ? Result.Cancel : Result.Ok;
 			};
 
