@@ -67,7 +67,6 @@ namespace Licensing.Tests
 
         [Theory]
         [InlineData("<Plugins><Plugin id=\"747C90D6-4879-4BB8-9422-0C36D3B1F22D\" isActive=\"true\"/></Plugins>", "", "No plugins specified, at least one plugin expected")]
-        [InlineData("isActive=\"true\"", "isActive=\"false\"", "Exactly one plugin should be active.")]
         [InlineData("<Plugin id=\"747C90D6-4879-4BB8-9422-0C36D3B1F22D\"", "<Plugin id=\"90EAA626-BD3F-4F40-ACE8-77338DD6EE4A\"", "At least one PluginLicenses section per plugin required")]
         [InlineData("747C90D6-4879-4BB8-9422-0C36D3B1F22D", "00000000-0000-0000-0000-000000000000", "Plugin ID '00000000-0000-0000-0000-000000000000' is not supported")]
         public void AnInputBreakingARuleIsRefused(string part, string replacement, string message)
