@@ -15,6 +15,10 @@ namespace Bootstrapper.Tests
     {
         private readonly List<(string Package, RequestState Requested)> _plan = new List<(string, RequestState)>();
 
+        // Holds the engine at detection until the test has subscribed to the flow's Completed, which a
+        // flow's constructor starts before its caller can subscribe.
+        private readonly ManualResetEventSlim _subscribed = new ManualResetEventSlim();
+
         private (BootstrapperApp App, Director Director) Start(LaunchAction action, bool installed, params (string Name, string Value)[] variables)
         {
             var app = new BootstrapperApp { Command = new Command(action, Display.None, ResumeType.None, null) };
@@ -22,14 +26,17 @@ namespace Bootstrapper.Tests
             foreach (var (name, value) in variables)
                 app.Engine.StringVariables[name] = value;
             app.PlanPackageComplete += (sender, e) => _plan.Add((e.PackageId, e.Requested));
+            app.DetectBegin += (sender, e) => _subscribed.Wait();
             return (app, new Director(app, BootstrapperAppData.Load()));
         }
 
-        private static void WaitFor(Action<Action> subscribe)
+        private void WaitFor(Action<Action> subscribe)
         {
             using (var completed = new ManualResetEventSlim())
             {
+                _subscribed.Reset();
                 subscribe(completed.Set);
+                _subscribed.Set();
                 Assert.True(completed.Wait(TimeSpan.FromSeconds(10)));
             }
         }
@@ -53,6 +60,7 @@ namespace Bootstrapper.Tests
         public void ALayoutGoesToTheDirectoryOfTheCommandLine()
         {
             var app = new BootstrapperApp { Command = new Command(LaunchAction.Layout, Display.None, ResumeType.None, "/tmp/layout") };
+            app.DetectBegin += (sender, e) => _subscribed.Wait();
             var director = new Director(app, BootstrapperAppData.Load());
             WaitFor(done => new LayoutBuilder(director).Completed += done);
             Assert.Equal((0, "/tmp/layout"), (director.Status, app.Engine.StringVariables["WixBundleLayoutDirectory"]));
