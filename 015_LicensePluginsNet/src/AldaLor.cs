@@ -56,5 +56,17 @@ namespace LicensePluginsNet
             int code = LicensePluginWrapper.Call(i_native, i_function, out message);
             return new ErrorCode((KnownPublicErrorCode)code, code, message);
         }
+
+        /// <summary>
+        /// Deletes a native plug-in once, and clears the pointer to it.
+        /// </summary>
+        public static unsafe void Release(ref LicensePluginWrapper* io_native)
+        {
+            if (io_native != null)
+            {
+                LicensePluginWrapper.Delete(io_native);
+                io_native = null;
+            }
+        }
     }
 }

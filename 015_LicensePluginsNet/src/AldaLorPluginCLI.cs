@@ -28,11 +28,7 @@ namespace LicensePluginsNet
 
         unsafe void ReleaseNative()
         {
-            if (mp_native != null)
-            {
-                LicensePluginWrapper.Delete(mp_native);
-                mp_native = null;
-            }
+            NativeCall.Release(ref mp_native);
         }
 
         public virtual ILicenseCallbacks GetCallbacksInterface() { return null; }

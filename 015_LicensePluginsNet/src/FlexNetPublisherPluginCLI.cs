@@ -25,11 +25,7 @@ namespace LicensePluginsNet
 
         unsafe void ReleaseNative()
         {
-            if (mp_plugin != null)
-            {
-                LicensePluginWrapper.Delete(mp_plugin);
-                mp_plugin = null;
-            }
+            NativeCall.Release(ref mp_plugin);
         }
 
         /// <summary>

@@ -19,11 +19,7 @@ namespace LicensePluginsNet
 
         unsafe void ReleaseNative()
         {
-            if (mp_native != null)
-            {
-                LicensePluginWrapper.Delete(mp_native);
-                mp_native = null;
-            }
+            NativeCall.Release(ref mp_native);
         }
 
         unsafe ErrorCode Call(string i_function)
