@@ -84,6 +84,20 @@ namespace Bootstrapper.Tests
         }
 
         [Fact]
+        public void ProceedIsEnabledFromASuccessfulPlanOfAnyActionUntilItIsPressed()
+        {
+            // The setup window's view model itself needs WPF's dispatcher, which Mono lacks; this is the rule its Proceed button binds to.
+            var installation = new ViewModel.Installation { Configuring = false };
+            var applied = 0;
+            installation.ProceedExecuted += () => applied++;
+            Assert.False(installation.CanProceed);
+            installation.Planned = true;
+            Assert.True(installation.CanProceed);
+            installation.Proceed.Execute(null);
+            Assert.Equal((false, 1), (installation.CanProceed, applied));
+        }
+
+        [Fact]
         public void ShortcutsAreOfferedOnlyWhenTheirPackageIsInstalled()
         {
             var (app, director) = Start(LaunchAction.Install, true, ("CreateDesktopShortcut", "1"), ("CreateDesktopShortcutForPackages", "Product"),

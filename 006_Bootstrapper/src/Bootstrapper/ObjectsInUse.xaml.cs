@@ -24,13 +24,13 @@ namespace Bootstrapper
             // is allowed by the press of a button in the UI.
             Closing += (sender, args) => args.Cancel = !_closingAllowed;
 
-            // Just close the window when result is ready
+            // Close the window with the answer when the result is ready
             // ... but allow to do it "unnaturally"
             viewModel.ResultReady +=
                 delegate
                 {
                     _closingAllowed = true;
-                    Close();
+                    DialogResult = true;
                 };
 
             InitializeComponent();

@@ -347,6 +347,20 @@ namespace Bootstrapper.ViewModel
 
     private bool _proceeded;
 
+    private bool _planned;
+
+    /// <summary>Sets a value indicating whether a plan has succeeded and can be applied.</summary>
+    public bool Planned
+    {
+      set { this._planned = value; this.RaisePropertyChanged(() => this.CanProceed); }
+    }
+
+    /// <summary>Gets a value indicating whether Proceed is enabled: from a successful plan until it is pressed.</summary>
+    public bool CanProceed
+    {
+      get { return this._planned && !this._proceeded; }
+    }
+
     /// <summary>Gets the packages of the plan, with their states.</summary>
     public ObservableCollectionAndItems<Package> Packages { get; } = new ObservableCollectionAndItems<Package>();
 
@@ -367,6 +381,7 @@ namespace Bootstrapper.ViewModel
       {
         this._proceeded = true;
         this.RaisePropertyChanged(() => this.Proceeding);
+        this.RaisePropertyChanged(() => this.CanProceed);
         if (this.ProceedExecuted != null)
         {
           this.ProceedExecuted();

@@ -169,6 +169,7 @@ namespace Bootstrapper.ViewModel
 					this.Installation.CreateStartMenuEntryEnabled = _director.CreateStartMenuEntry;
 					this.Installation.CreateStartMenuEntry = this.Installation.CreateStartMenuEntryEnabled;
 					this.Installation.Configuring = _plannedAction == LaunchAction.Install;
+					this.Installation.Planned = true;
 				}
 			});
 
