@@ -15,7 +15,7 @@ namespace AutomationModule.Helper
         /// <summary>The database file of earlier versions, moved to <see cref="ContextPath"/>.</summary>
         public const string BistContextEnvironmentPath = UserDataPath + @"\BistContext.db";
 
-        /// <summary>The imported scripts, one folder each; the database's version upgrade empties it.</summary>
+        /// <summary>The imported scripts, in a folder per script whose name comes from a hidden string (with its placeholder here, all scripts share one folder); the database's version upgrade empties it.</summary>
         public const string DefaultDirectoryPath = UserDataPath + @"\ExecutionFolder";
 
         public const string TempScriptExecutionPath = @"%TEMP%\Nordeno\AutomationModule";

@@ -6,7 +6,7 @@ namespace Nordeno.PluginSystem.Plugin.Helper
 	using System.Reflection;
 
 	/// <summary>
-	/// The services of a plug-in, built through their constructors from the services registered before.
+	/// The services of a plug-in, each built through its constructor when it is first resolved, from the services registered by then.
 	/// </summary>
 	public sealed class Container
 	{

@@ -13,5 +13,10 @@ namespace Nordeno.PluginSystem.Plugin.Helper.PluginApiCalls
 		/// The folder where the operation's output goes.
 		/// </summary>
 		string GetOutputDir();
+
+		/// <summary>
+		/// The scene that the host application hands in: the first file of the operation's input, or null when it gives none.
+		/// </summary>
+		string GetInputFile();
 	}
 }

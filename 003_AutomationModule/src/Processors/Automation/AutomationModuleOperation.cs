@@ -5,9 +5,10 @@ namespace AutomationModule.Processors.Automation
     using AutomationModule.Helper.FavoriteScriptExecution;
     using AutomationModule.WindowFactories;
     using Nordeno.PluginSystem.Plugin;
+    using Nordeno.PluginSystem.Plugin.Helper.PluginApiCalls;
 
     /// <summary>
-    /// The operation of one processor: it opens the window that the processor id asks for.
+    /// The operation of one processor: it takes the scene that the host hands in, then opens the window that the processor id asks for.
     /// </summary>
     public class AutomationModuleOperation : IAutomationModuleOperation
     {
@@ -15,22 +16,27 @@ namespace AutomationModule.Processors.Automation
         private readonly IFavoriteScriptManager _favoriteScriptManager;
         private readonly IProcessorContext _processorContext;
         private readonly Lazy<IProcessContext> _processContext;
+        private readonly IPluginFileManagement _pluginFileManagement;
         private Window _window;
 
         public AutomationModuleOperation(
             IStartWindowFactory startWindowFactory,
             IFavoriteScriptManager favoriteScriptManager,
             IProcessorContext processorContext,
-            Lazy<IProcessContext> processContext)
+            Lazy<IProcessContext> processContext,
+            IPluginFileManagement pluginFileManagement)
         {
             _startWindowFactory = startWindowFactory;
             _favoriteScriptManager = favoriteScriptManager;
             _processorContext = processorContext;
             _processContext = processContext;
+            _pluginFileManagement = pluginFileManagement;
         }
 
         public void Execute()
         {
+            _pluginFileManagement.Initialize(_processContext);
+            Constants.InputPath = _pluginFileManagement.GetInputFile() ?? Constants.InputPath;
             _startWindowFactory.Initialize(_processorContext.ProcessorId);
             _favoriteScriptManager.Initialize(_processorContext.ProcessorId);
         }

@@ -48,19 +48,19 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
         }
 
         //Update
-        public async Task UpdateProfileProperties(long profileId, bool? isDefault = null, bool? isFavorite = null, string name = null, DateTime? LastSelectionDate = null)
+        public async Task UpdateProfileProperties(long profileId, bool? isDefault = null, bool? isFavorite = null, string name = null, DateTime? lastSelectionDate = null)
         {
             _context = _context.Recreate();
             // The synchronous First throws InvalidOperationException when no profile has this Id,
             // while the read methods return null in that case.
             var allProfiles = _context.Profiles.First(p => p.Id == profileId);
             // Each null argument leaves its column unchanged, so a call such as (5, isFavorite:
-            // true) changes only the favourite flag; for the same reason a null LastSelectionDate
+            // true) changes only the favourite flag; for the same reason a null lastSelectionDate
             // cannot clear a stored date.
             allProfiles.Name = name ?? allProfiles.Name;
             allProfiles.IsDefault = isDefault ?? allProfiles.IsDefault;
             allProfiles.IsFavorite = isFavorite ?? allProfiles.IsFavorite;
-            allProfiles.LastSelectionDate = LastSelectionDate ?? allProfiles.LastSelectionDate;
+            allProfiles.LastSelectionDate = lastSelectionDate ?? allProfiles.LastSelectionDate;
             await _context.SaveChangesAsync();
         }
 
