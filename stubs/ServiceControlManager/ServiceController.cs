@@ -2,7 +2,8 @@
  * Stand-in for the Windows service control manager, for the update tool (007). Mono does not
  * implement ServiceController (GetServices throws NotImplementedException), so under Mono this one
  * knows the plug-in system server as the service MatPluginSystem: it is stopped unless the process
- * named by mono-service's lock file (/tmp/MatPluginSystem.lock, see the README) lives, running once
+ * named by mono-service's lock file (MatPluginSystem.lock in the temporary folder: TMPDIR, else /tmp, as
+ * in the README) lives, running once
  * the server takes connections on its port (NORDENO_PLUGINSYSTEM_PORT, default 8730) and starting
  * until then; Start runs it with mono-service from the tool's folder. Elsewhere every member hands on to the system's
  * System.ServiceProcess.ServiceController.

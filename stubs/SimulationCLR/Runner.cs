@@ -3,7 +3,7 @@
  * SimulationPlugin (026) drives. The engine is not rebuilt: its checks pass, its dialogs (settings,
  * calibration, job manager, manual simulation, about) show nothing, and each run that produces a
  * result hands the plug-in a copy of its input as that result, through the plug-in's SenderToMagics
- * callback, freeing the path that the callback returns as the native side would.
+ * callback, freeing the path that the callback returns as the native side would, and deleting that copy.
  */
 using System;
 using System.IO;
@@ -95,6 +95,7 @@ namespace SimulationCLR
             finally
             {
                 Marshal.FreeHGlobal(path);
+                File.Delete(result);
             }
         }
     }

@@ -209,6 +209,13 @@ namespace PluginSystem.Tests
         }
 
         [Fact]
+        public void ASecondAgentInTheSessionExitsQuietlyWhileTheFirstServes()
+        {
+            Assert.Equal(0, PluginSystemFixture.Run("Nordeno.PluginSystem.Agent.exe", line => { }, new string[0]));
+            AnOperationForAProcessorThatNoPluginOffersEndsWithAnError();
+        }
+
+        [Fact]
         public void AnOperationForAProcessorThatNoPluginOffersEndsWithAnError()
         {
             var processorId = Guid.NewGuid();

@@ -10,7 +10,8 @@ namespace Nordeno.PluginSystem
 
 
 	/// <summary>
-	/// Owns a duplex channel factory and the one channel it creates.
+	/// Owns a duplex channel factory and the one channel it creates; under Mono, the pool of
+	/// channels that it creates from the factory, the first of which gives the state.
 	/// </summary>
 	public sealed class DuplexServiceChannel<TService, TCallback> : IDisposable
 	{

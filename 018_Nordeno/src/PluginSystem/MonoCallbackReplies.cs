@@ -63,9 +63,25 @@ namespace Nordeno.PluginSystem
 			}
 
 			public override Uri Uri { get { return _inner.Uri; } }
-			protected override void OnOpen(TimeSpan timeout) { _inner.Open(timeout); }
 			protected override void OnClose(TimeSpan timeout) { _inner.Close(timeout); }
 			protected override void OnAbort() { _inner.Abort(); }
+
+			/// <summary>
+			/// Mono's TCP listener lets the socket's error escape when another process holds the
+			/// port; WCF raises <see cref="AddressAlreadyInUseException"/> for it, which callers catch.
+			/// </summary>
+			protected override void OnOpen(TimeSpan timeout)
+			{
+				try
+				{
+					_inner.Open(timeout);
+				}
+				catch (System.Net.Sockets.SocketException exception) when (exception.SocketErrorCode == System.Net.Sockets.SocketError.AddressAlreadyInUse)
+				{
+					throw new AddressAlreadyInUseException(exception.Message, exception);
+				}
+			}
+
 			protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state) { return _inner.BeginOpen(timeout, callback, state); }
 			protected override void OnEndOpen(IAsyncResult result) { _inner.EndOpen(result); }
 			protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state) { return _inner.BeginClose(timeout, callback, state); }

@@ -24,11 +24,14 @@ namespace SimulationPlugin.Utilities
 
         /// <summary>
         /// Has the host application take in a result file (ApplyOutput) and waits for its answer
-        /// (AppliedOutput).
+        /// (AppliedOutput). The host takes in the newest file of the folder it is given, so the
+        /// result goes alone into a folder of its own, which is removed afterwards.
         /// </summary>
         /// <returns>The path of the file as the host application has it.</returns>
         public static string CommitChangeToMagics(IProcessContext processContext, string path)
         {
+            var directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(directory);
             using (var applied = new ManualResetEvent(false))
             {
                 EventHandler<PropertiesChangedEventArgs> onChanged = (sender, e) =>
@@ -39,13 +42,14 @@ namespace SimulationPlugin.Utilities
                 processContext.PropertiesChanged += onChanged;
                 try
                 {
+                    File.Copy(path, Path.Combine(directory, Path.GetFileName(path)));
                     using (var updater = processContext.UpdateProperties())
                     {
                         updater.Target["ApplyOutput"] = new PropertyCollection
                         {
                             { "Format", KnownDataFormats.Amx },
                             { "Storage", KnownStorageTypes.FileSystem },
-                            { "Directory", Path.GetDirectoryName(path) }
+                            { "Directory", directory }
                         };
                         updater.Commit();
                     }
@@ -56,6 +60,7 @@ namespace SimulationPlugin.Utilities
                 finally
                 {
                     processContext.PropertiesChanged -= onChanged;
+                    Directory.Delete(directory, true);
                 }
 
                 using (var reader = processContext.ReadProperties())
