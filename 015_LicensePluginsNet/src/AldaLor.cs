@@ -48,12 +48,12 @@ namespace LicensePluginsNet
     internal static class NativeCall
     {
         /// <summary>
-        /// Runs a function of a native plug-in and gives its result as an error code.
+        /// Runs a function of a native plug-in with its arguments and gives its result as an error code.
         /// </summary>
-        public static unsafe ErrorCode Run(LicensePluginWrapper* i_native, string i_function)
+        public static unsafe ErrorCode Run(LicensePluginWrapper* i_native, string i_function, object[] i_arguments)
         {
             string message;
-            int code = LicensePluginWrapper.Call(i_native, i_function, out message);
+            int code = LicensePluginWrapper.Call(i_native, i_function, i_arguments, out message);
             return new ErrorCode((KnownPublicErrorCode)code, code, message);
         }
 

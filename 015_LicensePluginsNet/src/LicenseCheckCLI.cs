@@ -25,25 +25,25 @@ namespace LicensePluginsNet
             NativeCall.Release(ref mp_native);
         }
 
-        unsafe ErrorCode Call(string i_function)
+        unsafe ErrorCode Call(string i_function, params object[] i_arguments)
         {
-            return NativeCall.Run(mp_native, i_function);
+            return NativeCall.Run(mp_native, i_function, i_arguments);
         }
 
-        public ErrorCode CheckLicense(string name, string version, CheckType type) { return Call("CheckLicense"); }
+        public ErrorCode CheckLicense(string name, string version, CheckType type) { return Call("CheckLicense", name, version, type); }
 
         public IReadOnlyDictionary<string, ErrorCode> CheckLicenses(IReadOnlyDictionary<string, string> licenses, CheckType type)
         {
             return licenses.ToDictionary(l => l.Key, l => CheckLicense(l.Key, l.Value, type));
         }
 
-        public ErrorCode ReleaseLicense(string name, string version) { return Call("ReleaseLicense"); }
-        public ErrorCode ReleaseLicenses(IReadOnlyDictionary<string, string> licenses) { return Call("ReleaseLicenses"); }
+        public ErrorCode ReleaseLicense(string name, string version) { return Call("ReleaseLicense", name, version); }
+        public ErrorCode ReleaseLicenses(IReadOnlyDictionary<string, string> licenses) { return Call("ReleaseLicenses", licenses); }
         public ErrorCode ResetLicenses() { return Call("ResetLicenses"); }
-        public ErrorCode ResetLicense(string name, string version) { return Call("ResetLicense"); }
+        public ErrorCode ResetLicense(string name, string version) { return Call("ResetLicense", name, version); }
         public ErrorCode RefreshState() { return Call("RefreshState"); }
-        public Tuple<DateTime, ErrorCode> GetEndDate(string name, string version) { return Tuple.Create(DateTime.MinValue, Call("GetEndDate")); }
-        public Tuple<string, ErrorCode> GetCustomProperty(string name, string version, string propertyName) { return Tuple.Create((string)null, Call("GetCustomProperty")); }
+        public Tuple<DateTime, ErrorCode> GetEndDate(string name, string version) { return Tuple.Create(DateTime.MinValue, Call("GetEndDate", name, version)); }
+        public Tuple<string, ErrorCode> GetCustomProperty(string name, string version, string propertyName) { return Tuple.Create((string)null, Call("GetCustomProperty", name, version, propertyName)); }
 
         /// <summary>
         /// The checked modules found local or floating; none while no licence is found.
@@ -53,8 +53,8 @@ namespace LicensePluginsNet
             return new Dictionary<ModuleCheckKey, ModuleCheckProperties>();
         }
 
-        public bool GetModuleUseRemoteServers(string id, string version) { return Call("GetModuleUseRemoteServers").IsSuccess(); }
-        public void SetModuleUseRemoteServers(string id, string version, bool use) { Call("SetModuleUseRemoteServers"); }
+        public bool GetModuleUseRemoteServers(string id, string version) { return Call("GetModuleUseRemoteServers", id, version).IsSuccess(); }
+        public void SetModuleUseRemoteServers(string id, string version, bool use) { Call("SetModuleUseRemoteServers", id, version, use); }
 
         private void Destroy()
         {

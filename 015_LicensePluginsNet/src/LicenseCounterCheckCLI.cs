@@ -22,14 +22,14 @@ namespace LicensePluginsNet
             NativeCall.Release(ref mp_native);
         }
 
-        unsafe ErrorCode Call(string i_function)
+        unsafe ErrorCode Call(string i_function, params object[] i_arguments)
         {
-            return NativeCall.Run(mp_native, i_function);
+            return NativeCall.Run(mp_native, i_function, i_arguments);
         }
 
-        public ErrorCode UpdateCounter(string name, string version, long value) { return Call("UpdateCounter"); }
-        public Tuple<long, ErrorCode> GetCounterValue(string name, string version) { return Tuple.Create(0L, Call("GetCounterValue")); }
-        public Tuple<DateTime, ErrorCode> GetEndDate(string name, string version) { return Tuple.Create(DateTime.MinValue, Call("GetEndDate")); }
+        public ErrorCode UpdateCounter(string name, string version, long value) { return Call("UpdateCounter", name, version, value); }
+        public Tuple<long, ErrorCode> GetCounterValue(string name, string version) { return Tuple.Create(0L, Call("GetCounterValue", name, version)); }
+        public Tuple<DateTime, ErrorCode> GetEndDate(string name, string version) { return Tuple.Create(DateTime.MinValue, Call("GetEndDate", name, version)); }
 
         /// <summary>
         /// Passing false tells Dispose that it is running from the finalizer; here both values end

@@ -22,20 +22,20 @@ namespace LicensePluginsNet
             NativeCall.Release(ref mp_native);
         }
 
-        unsafe ErrorCode Call(string i_function)
+        unsafe ErrorCode Call(string i_function, params object[] i_arguments)
         {
-            return NativeCall.Run(mp_native, i_function);
+            return NativeCall.Run(mp_native, i_function, i_arguments);
         }
 
-        public ErrorCode AddLicense(string licenseSource, string serverUrl) { return Call("AddLicense"); }
-        public Tuple<string, ErrorCode> GetSystemUniqueID(string serverUrl) { return Tuple.Create((string)null, Call("GetSystemUniqueID")); }
-        public ErrorCode RequestLicense(string activationKey, string webRequestUrl, string serverUrl) { return Call("RequestLicense"); }
-        public ErrorCode AddServer(string serverUrl) { return Call("AddServer"); }
+        public ErrorCode AddLicense(string licenseSource, string serverUrl) { return Call("AddLicense", licenseSource, serverUrl); }
+        public Tuple<string, ErrorCode> GetSystemUniqueID(string serverUrl) { return Tuple.Create((string)null, Call("GetSystemUniqueID", serverUrl)); }
+        public ErrorCode RequestLicense(string activationKey, string webRequestUrl, string serverUrl) { return Call("RequestLicense", activationKey, webRequestUrl, serverUrl); }
+        public ErrorCode AddServer(string serverUrl) { return Call("AddServer", serverUrl); }
         public Tuple<IList<string>, ErrorCode> GetServersList() { return Tuple.Create((IList<string>)new List<string>(), Call("GetServersList")); }
-        public ErrorCode DeleteServer(string serverUrl) { return Call("DeleteServer"); }
-        public Tuple<IList<LicenseModule>, ErrorCode> GetLicensesList(string serverUrl) { return Tuple.Create((IList<LicenseModule>)new List<LicenseModule>(), Call("GetLicensesList")); }
-        public Tuple<string, ErrorCode> GetServerVersion(string serverUrl) { return Tuple.Create((string)null, Call("GetServerVersion")); }
-        public Tuple<bool, ErrorCode> IsClockTamperingDetected(string serverUrl) { return Tuple.Create(false, Call("IsClockTamperingDetected")); }
+        public ErrorCode DeleteServer(string serverUrl) { return Call("DeleteServer", serverUrl); }
+        public Tuple<IList<LicenseModule>, ErrorCode> GetLicensesList(string serverUrl) { return Tuple.Create((IList<LicenseModule>)new List<LicenseModule>(), Call("GetLicensesList", serverUrl)); }
+        public Tuple<string, ErrorCode> GetServerVersion(string serverUrl) { return Tuple.Create((string)null, Call("GetServerVersion", serverUrl)); }
+        public Tuple<bool, ErrorCode> IsClockTamperingDetected(string serverUrl) { return Tuple.Create(false, Call("IsClockTamperingDetected", serverUrl)); }
 
         /// <summary>
         /// The garbage collector does not track this pointer, so the native object is freed by the

@@ -5,7 +5,7 @@ namespace NorraVio
 {
     /// <summary>
     /// Where a license server is: the server ID "local" is this computer's server, any other ID an
-    /// entry of the remote-server list.
+    /// entry of the remote-server list; an ID that the list does not hold has no address.
     /// </summary>
     public class LicMgrServerData
     {
@@ -66,13 +66,11 @@ namespace NorraVio
                 return;
             }
 
+            // An ID that no list holds gets no address, so a connection to it fails.
             RemoteServerData data = null;
             Initialised = i_id != null && new RemoteServerList().GetServerData(out data, i_id);
-            if (Initialised)
-            {
-                IPAddress = data.IPAddress;
-                IPPort = data.IpPort;
-            }
+            IPAddress = Initialised ? data.IPAddress : null;
+            IPPort = Initialised ? data.IpPort : 0;
         }
 
         public bool IsLocal()

@@ -1,7 +1,7 @@
 namespace NorraVio
 {
     /// <summary>
-    /// Values that the license manager shares with the license servers.
+    /// Values of this library's own that the license manager shares with the licence server stand-in.
     /// </summary>
     public static class LicSrvDefines
     {

@@ -1339,7 +1339,8 @@ namespace NorraVio
             LicMgrServerData currentServer = new LicMgrServerData();
             bool isModuleInfoUpdated = false;
 
-            int returnlValue = 0;
+            // A walk that reaches no server ends as a licence that no server has.
+            int returnlValue = (int)LicenseErrors.LICENCE_NOT_FOUND;
 
             // Starts below every rank, so the first error is always recorded.
             int comparingCode = int.MinValue;

@@ -5,7 +5,7 @@ namespace NorraVio
 {
     /// <summary>
     /// Checks what a license server or a key file signed: an RSA public key given as a CSP key blob,
-    /// signatures over SHA-256.
+    /// signatures over SHA-256, as this library and the licence server stand-in choose them.
     /// </summary>
     internal class MCryptoManager
     {

@@ -5,8 +5,8 @@ namespace NorraVio
 {
     /// <summary>
     /// The license information of a record: type, start date, period, users; packed into 64 bits
-    /// as it is signed and carried, from the lowest bits up: type extension, version, type, day,
-    /// month, year (12 bits each but day and month, 5 and 4 bits), period (16) and max users (8).
+    /// for its signature, in this library's own layout, from the lowest bit up: type extension (10
+    /// bits), version (4), type (4), day (5), month (4), year (12), period (16) and max users (8).
     /// </summary>
     public class LicenseInfoBase
     {
@@ -24,8 +24,8 @@ namespace NorraVio
     {
         public ulong ToUInt64()
         {
-            return (ulong)(TypeEx & 0x3FF) | (ulong)(Version & 0x3F) << 10 | (ulong)(Type & 0xF) << 16 | (ulong)(Day & 0x1F) << 20
-                | (ulong)(Month & 0xF) << 25 | (ulong)(Year & 0xFFF) << 29 | (ulong)Period << 41 | (ulong)(MaxUsers & 0xFF) << 57;
+            return (ulong)(TypeEx & 0x3FF) | (ulong)(Version & 0xF) << 10 | (ulong)(Type & 0xF) << 14 | (ulong)(Day & 0x1F) << 18
+                | (ulong)(Month & 0xF) << 23 | (ulong)(Year & 0xFFF) << 27 | (ulong)Period << 39 | (ulong)(MaxUsers & 0xFF) << 55;
         }
     }
 
@@ -42,7 +42,7 @@ namespace NorraVio
     }
 
     /// <summary>
-    /// A license of a module as a key file records it.
+    /// A license of a module as a key file records it, in this library's own form.
     /// </summary>
     public class MLicModuleData
     {

@@ -1,8 +1,9 @@
 namespace NorraVio
 {
     /// <summary>
-    /// The numbers of the license server's methods on the wire. The service methods, which go out
-    /// before the server's key is known, are 13, 19, 22, 29, 32 and 33.
+    /// The numbers of the license server's methods on the wire, as this library numbers them and the
+    /// licence server stand-in shares them. The service methods, which go out before the server's key
+    /// is known, are 13, 19, 22, 29, 32 and 33.
     /// </summary>
     internal enum MethodID : byte
     {

@@ -2,11 +2,13 @@
  * Stand-in for the native AldaLor and FlexNet Publisher licence plug-ins, which the C++/CLI wrappers
  * of LicensePluginsNet (015) drive through LicensePluginWrapper objects. It always refuses: no
  * licence is found, checked, locked, released, counted, added or activated, no licence server can be
- * reached, and what it lists is empty. Its codes are those of LicenseArchitectureNet's
+ * reached, and what it lists is empty. It keeps, per plug-in and module, whether the module may use
+ * the remote licence servers, which grants nothing. Its codes are those of LicenseArchitectureNet's
  * KnownPublicErrorCode: 0 (Ok), -2 (LicenseNotFound), -5 (ServerConnectionFailed), -8
  * (LicenseNotAdded).
  */
 using System;
+using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
 
 namespace LicensePluginsNet
@@ -14,6 +16,8 @@ namespace LicensePluginsNet
     public unsafe struct LicensePluginWrapper
     {
         private int m_plugin;
+
+        private static readonly ConcurrentDictionary<string, bool> s_moduleUseRemoteServers = new ConcurrentDictionary<string, bool>();
 
         public static LicensePluginWrapper* Create(string i_plugin)
         {
@@ -28,13 +32,26 @@ namespace LicensePluginsNet
         }
 
         /// <summary>
-        /// Runs a function of the plug-in.
+        /// Runs a function of the plug-in with its arguments.
         /// </summary>
         /// <returns>The result code; o_message says why a call was refused.</returns>
-        public static int Call(LicensePluginWrapper* i_native, string i_function, out string o_message)
+        public static int Call(LicensePluginWrapper* i_native, string i_function, object[] i_arguments, out string o_message)
         {
             switch (i_function)
             {
+                case "SetModuleUseRemoteServers":
+                    s_moduleUseRemoteServers[i_native->m_plugin + "/" + i_arguments[0] + "/" + i_arguments[1]] = (bool)i_arguments[2];
+                    o_message = String.Empty;
+                    return 0;
+                case "GetModuleUseRemoteServers":
+                    bool use;
+                    if (s_moduleUseRemoteServers.TryGetValue(i_native->m_plugin + "/" + i_arguments[0] + "/" + i_arguments[1], out use) && use)
+                    {
+                        o_message = String.Empty;
+                        return 0;
+                    }
+                    o_message = "The module does not use the remote licence servers.";
+                    return -2;
                 case "RefreshState":
                 case "GetLicensesList":
                 case "GetServersList":

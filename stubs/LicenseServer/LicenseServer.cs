@@ -3,8 +3,9 @@
  * port that NorraVio gives the local server (LicSrvDefines.LicSrvKeyDefaultPortFloating). It speaks
  * the client's protocol (packets framed and PDES-encrypted as PacketEncryptorProcessor reads them,
  * answers to newer requests signed with its own RSA key) and always refuses: it tells its version,
- * its public key and a computer ID, answers every request for a licence, its days or its properties
- * with LICENCE_ILLEGAL_LOCAL_USAGE, and knows no other method.
+ * its public key and a computer ID, lets every computer in, keeps the auto-update configuration it is
+ * given, answers every request for a licence, its days or its properties, every key file and the
+ * clock-tamper reset code with LICENCE_ILLEGAL_LOCAL_USAGE, and knows no other method.
  *
  *   LicenseServer.exe        (Enter stops it)
  */
@@ -29,8 +30,13 @@ namespace LicenseServer
         private static readonly MethodID[] LicenseRequests =
         {
             MethodID.eGetLicenseEx3, MethodID.eGetDaysLeftEx, MethodID.eGetDaysLeftEx3, MethodID.eUpdateLicense,
-            MethodID.eGetLicenseCustomPropertyValue, MethodID.eGetLicenseCustomPropertyValue2, MethodID.eGetLicenseCustomPropertyValues
+            MethodID.eGetLicenseCustomPropertyValue, MethodID.eGetLicenseCustomPropertyValue2, MethodID.eGetLicenseCustomPropertyValues,
+            MethodID.eAddLicenseRemoteXML, MethodID.eAddLicenseRemoteFinalize, MethodID.eAddLicensesFromKeyFile, MethodID.eGetClockTamperResetCode
         };
+
+        private bool _autoUpdateCCKeyLicenses;
+        private bool _autoUpdateVoucherLicenses;
+        private ulong _autoUpdateDaysLeft;
 
         private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
         private readonly byte[] _keyId = new byte[LicSrvDefines.KeyIdBinSize];
@@ -116,7 +122,7 @@ namespace LicenseServer
             var writer = new BinaryWriter(reply);
             writer.Write(callSeq);
             writer.Write((byte)ProxyVersion);
-            Reply(method, writer);
+            Reply(method, new MfcArchive(new MemoryStream(call, offset + 6, call.Length - offset - 6), ArchiveOp.load), writer);
             var body = reply.ToArray();
 
             var packet = new MemoryStream();
@@ -142,10 +148,26 @@ namespace LicenseServer
             return packet.ToArray();
         }
 
-        private void Reply(MethodID method, BinaryWriter writer)
+        private void Reply(MethodID method, MfcArchive arguments, BinaryWriter writer)
         {
             switch (method)
             {
+                case MethodID.eGetAccessAllowed:
+                    writer.Write(0);
+                    break;
+                case MethodID.eGetAutoUpdateConfiguration:
+                    writer.Write(0);
+                    var configuration = new MfcArchive(writer.BaseStream, ArchiveOp.store);
+                    configuration.Write(_autoUpdateCCKeyLicenses);
+                    configuration.Write(_autoUpdateVoucherLicenses);
+                    configuration.Write(_autoUpdateDaysLeft);
+                    break;
+                case MethodID.eSetAutoUpdateConfiguration:
+                    arguments.Read(out _autoUpdateCCKeyLicenses);
+                    arguments.Read(out _autoUpdateVoucherLicenses);
+                    arguments.Read(out _autoUpdateDaysLeft);
+                    writer.Write(0);
+                    break;
                 case MethodID.eGetRemoteServerVersion:
                     writer.Write(0);
                     writer.Write(6);

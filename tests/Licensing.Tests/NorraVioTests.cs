@@ -24,6 +24,25 @@ namespace Licensing.Tests
 
                 var refusal = Assert.Throws<LicenseManagerNoLicenseAvailableException>(() => manager.CheckModule(module));
                 Assert.Equal("License Error = -7: Trying to use local license from remote client", refusal.Message);
+
+                // Without the local server and with no remote one, no server is asked: still refused.
+                manager.UseLocalLicenseServer = false;
+                var unasked = Assert.Throws<LicenseManagerNoLicenseFoundException>(() => manager.CheckModule(manager.AddModule(1560, 1, 0)));
+                Assert.Equal("License Error = -2: No license found for this module", unasked.Message);
+            }
+        }
+
+        [Fact]
+        public void AConnectionOfTheRemoteKindIsLetInAndAServerIdThatNoListHoldsIsNot()
+        {
+            using (new LicenseServer.Server())
+            {
+                var configurator = new LocalLicenseServerConfigurator();
+                Assert.Equal(0, configurator.SetAutoUpdateConfiguration(true, false, 30));
+                Assert.Equal(0, configurator.GetAutoUpdateConfiguration(out var cckeys, out var vouchers, out var days));
+                Assert.Equal((true, false, 30UL), (cckeys, vouchers, days));
+
+                Assert.NotEqual(0, new ServerConnection().ConnectToServer(LicMgrServerData.SERVER_TYPE.SERVER_TYPE_REMOTE, "unlisted"));
             }
         }
 

@@ -105,7 +105,7 @@ namespace Licensing.Tests
             var answer = Deserializer.DeserializeFromFile<Output>(output);
             Assert.Equal(("747C90D6-4879-4BB8-9422-0C36D3B1F22D", true, null), (answer.ActivePlugin, answer.SuppressLicenseExpiration, answer.Error));
             Assert.Equal(new[] { "ABCD-EFGH-IJKL-MNOP" }, answer.CCKeys.Values);
-            Assert.Equal(new[] { ("DEMO", "2.1"), ("EXTRA", "1.0") }, answer.Licenses.Licenses.Select(l => (l.Name, l.Version)));
+            Assert.Equal(new[] { ("DEMO", "2.1", false), ("EXTRA", "1.0", true) }, answer.Licenses.Licenses.Select(l => (l.Name, l.Version, l.UseFls)));
         }
     }
 }
