@@ -4,8 +4,8 @@ namespace NorraVio
 {
     /// <summary>
     /// Identifies a licensed module at a version, packed into 32 bits in this library's own layout
-    /// (the licence server stand-in reads none), from the lowest bit up: module number (12 bits), major version (6), minor
-    /// version (4), platform (3), license type (3) and licensing version (4).
+    /// (the licence server stand-in reads none), from the lowest bit up: module number (12 bits),
+    /// major version (6), minor version (4), platform (3), license type (3) and licensing version (4).
     /// </summary>
     public class ModuleID
     {

@@ -6,7 +6,8 @@ namespace Nordeno.PluginSystem.Plugin.Helper
 	using System.Reflection;
 
 	/// <summary>
-	/// The services of a plug-in, each built through its constructor when it is first resolved, from the services registered by then.
+	/// The services of a plug-in, each built through its constructor when it is first resolved, from
+	/// the services registered by then.
 	/// </summary>
 	public sealed class Container
 	{
