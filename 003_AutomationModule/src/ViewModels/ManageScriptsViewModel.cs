@@ -5,9 +5,11 @@ using System.Data.Entity.Infrastructure;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using AutomationModule.ContextHelp.GeneralModel;
 using AutomationModule.ContextHelp.VersionedDb._4.Repositories;
 using AutomationModule.Helper;
+using AutomationModule.Helper.Licensing;
 using AutomationModule.Helper.Model;
 using AutomationModule.Helper.SchemaManagement;
 using AutomationModule.UserControls;
@@ -32,6 +34,9 @@ namespace AutomationModule.ViewModels
         ISharedData SharedData { get; }
         IParameterSchemaRepository ParameterSchemaRepository { get; }
         IUserNotification UserNotification { get; }
+        readonly ILicenseCheckerFactory _licenseCheckerFactory;
+        readonly IMessageDialogFactory _messageDialogFactory;
+        readonly IConfiguration _configuration;
         ImportPythonScriptPackage _importScriptForm;
         SchemaDefinition _schemaDefinition;
 
@@ -56,7 +61,11 @@ namespace AutomationModule.ViewModels
         public PythonScriptImportsModel SelectedPythonScript
         {
             get => _selectedPythonScript;
-            set => SetProperty(ref _selectedPythonScript, value);
+            set
+            {
+                if (SetProperty(ref _selectedPythonScript, value))
+                    ((ICommand)SelectedItemChangedCommand).Execute(value);
+            }
         }
 
         bool _isEnableScript;
@@ -78,8 +87,12 @@ namespace AutomationModule.ViewModels
         bool _isAnotherRequestWindowsOpening = true;
         public ManageScriptsViewModel(IPluginFileManagement automationModuleFileManagement, IPluginLogger log, IImportScriptPackageFactory importScriptPackageFactory, IImportedScriptRepository scriptRepository
         , ISchemaManagerFactory schemaManagerFactory, IUserNotification userNotification, ISharedData sharedData, IImportScriptSettingsRepository scriptUserSettingsRepository
-        , ISchemaDataAnalysis schemaDataAnalysis, IParameterSchemaRepository parameterSchemaRepository, string scriptName = null)
+        , ISchemaDataAnalysis schemaDataAnalysis, IParameterSchemaRepository parameterSchemaRepository
+        , ILicenseCheckerFactory licenseCheckerFactory, IMessageDialogFactory messageDialogFactory, IConfiguration configuration, string scriptName = null)
         {
+            _licenseCheckerFactory = licenseCheckerFactory;
+            _messageDialogFactory = messageDialogFactory;
+            _configuration = configuration;
             SchemaManagerFactory = schemaManagerFactory;
             ScriptUserSettingsRepository = scriptUserSettingsRepository;
             ScriptRepository = scriptRepository;
@@ -167,6 +180,11 @@ namespace AutomationModule.ViewModels
         {
             if (!_isAnotherRequestWindowsOpening)
                 return;
+            if (!_licenseCheckerFactory.Create(LicenseCheckerType.Register).HasLicense())
+            {
+                UserNotification.ReportError(ResourceUtil.Get("AdministratePythonScripts_NoLicense"), ResourceUtil.Get("AutomationModule_ManageStrings_Title_Error"));
+                return;
+            }
 
             _importScriptForm = _importScriptPackageFactory.Create();
             _importScriptForm.Closed += SelectImportScriptWindow;
@@ -185,7 +203,17 @@ namespace AutomationModule.ViewModels
         }
         void DeleteScript()
         {
-
+            var script = SelectedPythonScript;
+            if (script == null)
+                return;
+            _messageDialogFactory.CreateDeleteScriptDialogWindow(
+                _configuration.ImportScriptDefaultDirectory,
+                script.DatabaseId,
+                script.Details[0].FileName,
+                ScriptRepository.GetImportScript(script.DatabaseId).GetAwaiter().GetResult().ScriptGuid,
+                string.Format(ResourceUtil.Get("AdministratePythonScripts_DeleteQuestion"), script.ScriptName),
+                ResourceUtil.Get("AdministratePythonScripts_DeleteTitle"),
+                (_, __) => GetScripts().GetAwaiter().GetResult()).ShowDialogToFront();
         }
 
         void ResetView()
@@ -198,7 +226,7 @@ namespace AutomationModule.ViewModels
 
             try
             {
-                var (schemaDefinition, pythonScriptImportStatus) = await GetFileDefinition(importPythonScripts);
+                var (schemaDefinition, pythonScriptImportStatus, definitionFile) = await GetFileDefinition(importPythonScripts);
                 if (pythonScriptImportStatus != null)
                 {
                     var contentFile = File.ReadAllBytes(pythonScriptImportStatus.Path);
@@ -211,9 +239,9 @@ namespace AutomationModule.ViewModels
                     }
 
                     importPythonScripts.Remove(pythonScriptImportStatus);
-                    FilePathAnalysis.GetRelativePaths(importPythonScripts.Select(g => g.Path).ToList());
-
-                    await Task.FromResult(1);
+                    await ImportedScriptFiles.Store(ParameterSchemaRepository, SharedData, idScript.Value, definitionFile, importPythonScripts.Select(g => g.Path).ToList());
+                    File.WriteAllBytes(Path.Combine(SharedData.CurrentExecutionFolder, schemaDefinition.FileName), contentFile);
+                    await GetScripts();
                 }
             }
             catch (DbUpdateException exception) when (exception.GetBaseException().Message.Contains("PK_ImportedScripts"))
@@ -223,12 +251,13 @@ namespace AutomationModule.ViewModels
 
         }
 
-        async Task<(SchemaDefinition, ImportPythonScriptStatus)> GetFileDefinition(List<ImportPythonScriptStatus> importPythonScripts)
+        async Task<(SchemaDefinition, ImportPythonScriptStatus, string)> GetFileDefinition(List<ImportPythonScriptStatus> importPythonScripts)
         {
             var notValidFile = importPythonScripts.Where(g => g.Path.Contains("py")).ToList();
-            var schemaManager = await SchemaManagerFactory.Create(importPythonScripts.FirstOrDefault(g => g.Path.Contains("Library")).Path, false);
+            var definitionFile = importPythonScripts.FirstOrDefault(g => g.Path.Contains("Library")).Path;
+            var schemaManager = await SchemaManagerFactory.Create(definitionFile, false);
             var schemaDefinition = schemaManager.GetSchemaDefinition(true);
-            return (schemaDefinition, importPythonScripts.FirstOrDefault(g => g.Path.EndsWith(schemaDefinition.FileName)) ?? notValidFile.First());
+            return (schemaDefinition, importPythonScripts.FirstOrDefault(g => g.Path.EndsWith(schemaDefinition.FileName)) ?? notValidFile.First(), definitionFile);
 
         }
 
@@ -266,6 +295,7 @@ namespace AutomationModule.ViewModels
 
                 _scriptViewModel.PythonScriptName = pythonScriptImportsModel.ScriptName;
                 _scriptViewModel.DataBaseId = pythonScriptImportsModel.DatabaseId;
+                SharedData.DataBaseId = pythonScriptImportsModel.DatabaseId;
                 _scriptViewModel.Path =  Path.Combine(SharedData.CurrentExecutionFolder,pythonScriptImportsModel.Details[0].FileName);
                 _scriptViewModel.ScriptName = pythonScriptImportsModel.ScriptName;
                 await GetParameters();

@@ -15,6 +15,7 @@ using AutomationModule.Helper.Licensing;
 using AutomationModule.Helper.SchemaManagement;
 using AutomationModule.Helper.ScriptManagement;
 using AutomationModule.Helper.UiSync;
+using AutomationModule.Util;
 using AutomationModule.WindowFactories;
 using Nordeno.PluginSystem.Plugin;
 using Nordeno.PluginSystem.Plugin.Helper;
@@ -161,16 +162,7 @@ namespace AutomationModule.Views
                 SourceLink = definition.DocumentationUrl,
                 LastRun = new DateTime(1900, 1, 1)
             });
-            await _parameterSchemaRepository.AddParameterSchemaToImport(new ParameterSchemaToImport { Name = Path.GetFileName(definitionFile), Content = File.ReadAllText(definitionFile) }, id);
-
-            _sharedData.DataBaseId = id;
-            var (folder, relativePaths) = FilePathAnalysis.GetRelativePaths(files);
-            foreach (var relativePath in relativePaths)
-            {
-                var target = Path.Combine(_sharedData.CurrentExecutionFolder, relativePath);
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(Path.Combine(folder, relativePath), target, true);
-            }
+            await ImportedScriptFiles.Store(_parameterSchemaRepository, _sharedData, id, definitionFile, files);
         }
 
         private void ParametersButton_Click(object sender, RoutedEventArgs e)

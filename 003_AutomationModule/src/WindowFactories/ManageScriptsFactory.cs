@@ -4,6 +4,7 @@ using Nordeno.PluginSystem.Plugin.Helper;
 using Nordeno.PluginSystem.Plugin.Helper.PluginApiCalls;
 using AutomationModule.ContextHelp.VersionedDb._4.Repositories;
 using AutomationModule.Helper;
+using AutomationModule.Helper.Licensing;
 using AutomationModule.Helper.SchemaManagement;
 using AutomationModule.ViewModels;
 using AutomationModule.Views.NewViews;
@@ -22,6 +23,9 @@ namespace AutomationModule.WindowFactories
         private readonly IImportScriptPackageFactory _importScriptPackageFactory;
         private readonly ISchemaManagerFactory _schemaManagerFactory;
         private readonly IParameterSchemaRepository _parameterSchemaRepository;
+        private readonly ILicenseCheckerFactory _licenseCheckerFactory;
+        private readonly IMessageDialogFactory _messageDialogFactory;
+        private readonly IConfiguration _configuration;
 
         private ManageScripts _manageScripts;
 
@@ -35,8 +39,14 @@ namespace AutomationModule.WindowFactories
             ISharedData sharedData,
             IImportScriptSettingsRepository scriptUserSettingsRepository,
             ISchemaDataAnalysis schemaDataAnalysis,
-            IParameterSchemaRepository parameterSchemaRepository)
+            IParameterSchemaRepository parameterSchemaRepository,
+            ILicenseCheckerFactory licenseCheckerFactory,
+            IMessageDialogFactory messageDialogFactory,
+            IConfiguration configuration)
         {
+            _licenseCheckerFactory = licenseCheckerFactory;
+            _messageDialogFactory = messageDialogFactory;
+            _configuration = configuration;
             _schemaManagerFactory = schemaManagerFactory;
             _scriptUserSettingsRepository = scriptUserSettingsRepository;
             _scriptRepository = scriptRepository;
@@ -68,6 +78,9 @@ namespace AutomationModule.WindowFactories
                 _scriptUserSettingsRepository,
                 _schemaDataAnalysis,
                 _parameterSchemaRepository,
+                _licenseCheckerFactory,
+                _messageDialogFactory,
+                _configuration,
                 scriptName);
 
             _manageScripts = new ManageScripts(_automationModuleFileManagement, processContext, _log)
