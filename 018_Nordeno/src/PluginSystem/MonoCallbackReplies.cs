@@ -1,7 +1,9 @@
 namespace Nordeno.PluginSystem
 {
 	using System;
+	using System.Collections;
 	using System.Collections.Concurrent;
+	using System.Reflection;
 	using System.ServiceModel;
 	using System.ServiceModel.Channels;
 	using System.Threading;
@@ -55,11 +57,30 @@ namespace Nordeno.PluginSystem
 
 		private sealed class Listener : ChannelListenerBase<IDuplexSessionChannel>
 		{
-			private readonly IChannelListener<IDuplexSessionChannel> _inner;
+			private static readonly TimeSpan AcceptInterval = TimeSpan.FromMilliseconds(200);
 
+			private readonly IChannelListener<IDuplexSessionChannel> _inner;
+			private readonly Func<TimeSpan, IDuplexSessionChannel> _accept;
+			private readonly IList _accepted;
+
+			/// <summary>
+			/// Mono's TCP listener keeps each channel that it hands out in a list and, before it
+			/// hands out the next one, compares that connection's peer with theirs. A channel whose
+			/// peer has gone has already closed its socket, so the comparison throws and the new
+			/// connection is lost: the channels are taken out of that list as they are handed out.
+			/// </summary>
 			public Listener(IChannelListener<IDuplexSessionChannel> inner)
 			{
 				_inner = inner;
+				_accept = OnAcceptChannel;
+				object listener = inner;
+				FieldInfo innerListener;
+				while ((innerListener = listener.GetType().GetField("inner_listener", BindingFlags.Instance | BindingFlags.NonPublic)) != null)
+				{
+					listener = innerListener.GetValue(listener);
+				}
+
+				_accepted = (IList)listener.GetType().GetField("accepted_channels", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(listener);
 			}
 
 			public override Uri Uri { get { return _inner.Uri; } }
@@ -89,13 +110,37 @@ namespace Nordeno.PluginSystem
 			protected override bool OnWaitForChannel(TimeSpan timeout) { return _inner.WaitForChannel(timeout); }
 			protected override IAsyncResult OnBeginWaitForChannel(TimeSpan timeout, AsyncCallback callback, object state) { return _inner.BeginWaitForChannel(timeout, callback, state); }
 			protected override bool OnEndWaitForChannel(IAsyncResult result) { return _inner.EndWaitForChannel(result); }
-			protected override IDuplexSessionChannel OnAcceptChannel(TimeSpan timeout) { return Wrap(_inner.AcceptChannel(timeout)); }
-			protected override IAsyncResult OnBeginAcceptChannel(TimeSpan timeout, AsyncCallback callback, object state) { return _inner.BeginAcceptChannel(timeout, callback, state); }
-			protected override IDuplexSessionChannel OnEndAcceptChannel(IAsyncResult result) { return Wrap(_inner.EndAcceptChannel(result)); }
+			protected override IAsyncResult OnBeginAcceptChannel(TimeSpan timeout, AsyncCallback callback, object state) { return _accept.BeginInvoke(timeout, callback, state); }
+			protected override IDuplexSessionChannel OnEndAcceptChannel(IAsyncResult result) { return _accept.EndInvoke(result); }
+
+			/// <summary>
+			/// Mono's TCP listener misses a connection that comes in just before it starts to wait
+			/// for the next one, and keeps it waiting until another one comes: it is asked again at
+			/// short intervals, each of which takes up a connection that came in meanwhile.
+			/// </summary>
+			protected override IDuplexSessionChannel OnAcceptChannel(TimeSpan timeout)
+			{
+				var started = System.Diagnostics.Stopwatch.StartNew();
+				while (true)
+				{
+					var left = timeout - started.Elapsed;
+					var channel = _inner.AcceptChannel(TimeSpan.FromTicks(Math.Max(0, Math.Min(left.Ticks, AcceptInterval.Ticks))));
+					if (channel != null || State != CommunicationState.Opened || left <= AcceptInterval)
+					{
+						return Wrap(channel);
+					}
+				}
+			}
 
 			private IDuplexSessionChannel Wrap(IDuplexSessionChannel channel)
 			{
-				return channel == null ? null : new Channel(this, channel);
+				if (channel == null)
+				{
+					return null;
+				}
+
+				_accepted.Remove(channel);
+				return new Channel(this, channel);
 			}
 		}
 
