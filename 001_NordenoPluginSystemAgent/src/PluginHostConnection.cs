@@ -114,6 +114,8 @@ namespace Nordeno.PluginSystem.Agent
 
                         _hostChannel = hostChannel;
                     }
+
+                    hostChannel = _hostChannel;
                 }
                 finally
                 {

@@ -114,12 +114,12 @@ namespace PluginSystemUpdate
       return returnVal;
     }
 
-    static void Main(string[] args)
+    static Int32 Main(string[] args)
     {
       if (args.Length != 3)
       {
         Console.WriteLine("You need to specify tree additional parameters: path to log file, AddPlugin or RemovePlugin and parameter");
-        return;
+        return 1;
       }
 
       StreamWriter log_writer = null;
@@ -131,13 +131,14 @@ namespace PluginSystemUpdate
       {
         Console.WriteLine("Cannot create log file");
       }
+      Int32 returnVal = 1;
       if (args[0] == "AddPlugin")
       {
-        AddPlugin(args[1], ref log_writer);
+        returnVal = AddPlugin(args[1], ref log_writer);
       }
       else if (args[0] == "RemovePlugin")
       {
-        RemovePlugin(Guid.Parse(args[1]), ref log_writer);
+        returnVal = RemovePlugin(Guid.Parse(args[1]), ref log_writer);
       }
       else
       {
@@ -146,6 +147,7 @@ namespace PluginSystemUpdate
       }
       if (log_writer != null)
         log_writer.Close();
+      return returnVal;
     }
   }
 }

@@ -32,7 +32,7 @@ namespace NorraVio
 
         public void Write(char ch)
         {
-            writer.Write(System.Convert.ToInt16(ch));
+            writer.Write(System.Convert.ToUInt16(ch));
         }
 
         public void Write(ushort n)
@@ -165,7 +165,7 @@ namespace NorraVio
 
         public void Read(out char ch)
         {
-            short n;
+            ushort n;
             Read(out n);
             ch = System.Convert.ToChar(n);
         }

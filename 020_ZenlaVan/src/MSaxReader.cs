@@ -72,7 +72,7 @@ namespace ZenlaVan
         {
             XmlDocument doc = new XmlDocument();
             XmlNode node=doc.ReadNode(m_reader);
-            m_object_stack.Peek().HandleEndTag(m_reader.Name);
+            m_object_stack.Peek().HandleEndTag(node.Name);
             if (m_object_stack.Count - 1 == m_node_stack.Count)
                 m_object_stack.Pop();
             m_node_stack.Pop();

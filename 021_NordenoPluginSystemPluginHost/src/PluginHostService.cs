@@ -93,7 +93,7 @@ namespace Nordeno.PluginSystem.PluginHost
 				throw new ArgumentNullException("request");
 
 			PluginInstance plugin;
-			if (!_plugins.TryGetValue(request.PluginId, out plugin))
+			if (!_plugins.TryRemove(request.PluginId, out plugin))
 				throw new InvalidOperationException("Plug-in is not loaded.");
 
 			plugin.Unload();
@@ -140,10 +140,11 @@ namespace Nordeno.PluginSystem.PluginHost
 
 			Operation operation;
 			// Takes the operation out of the table, after which its id can no longer be executed
-			// or updated.
+			// or updated, and releases it.
 			if (!_operations.TryRemove(request.OperationId, out operation))
 				throw new OperationNotFoundException(request.OperationId);
 
+			operation.Dispose();
 			return new RemoveOperationResponse();
 		}
 

@@ -1,8 +1,8 @@
 /*
  * Loads one plug-in assembly and creates processors from the factory types it contains. Load keeps
  * a reference to the assembly. The first CreateProcessor instantiates every factory type found in
- * it and caches them, and later calls reuse that list. A shared lock serializes Load, Unload and
- * CreateProcessor.
+ * it and caches them, and later calls reuse that list until Unload releases them. A shared lock
+ * serializes Load, Unload and CreateProcessor.
  */
 using System;
 using System.Diagnostics;
@@ -76,6 +76,7 @@ namespace Nordeno.PluginSystem.PluginHost
 			{
 				Trace.TraceInformation("Unloading plug-in...");
 				_entryModule = null;
+				Dispose();
 				Trace.TraceInformation("Unloaded plug-in.");
 			}
 		}
@@ -87,12 +88,12 @@ namespace Nordeno.PluginSystem.PluginHost
 		{
 			lock (_thisLock)
 			{
-				// Discovered once: every type assignable to IProcessorFactory is created with its
-				// parameterless constructor, and ToList fixes the list so the instances are
+				// Discovered once: every concrete class assignable to IProcessorFactory is created
+				// with its parameterless constructor, and ToList fixes the list so the instances are
 				// reused.
 				if (_processorFactories == null)
 				{
-					System.Collections.Generic.IEnumerable<Type> processorFactoryTypes = _entryModule.GetTypes().Where(t => typeof (IProcessorFactory).IsAssignableFrom(t));
+					System.Collections.Generic.IEnumerable<Type> processorFactoryTypes = _entryModule.GetTypes().Where(t => !t.IsAbstract && typeof (IProcessorFactory).IsAssignableFrom(t));
 					_processorFactories = processorFactoryTypes.Select(t => Activator.CreateInstance(t)).Cast<IProcessorFactory>().ToList();
 				}
 

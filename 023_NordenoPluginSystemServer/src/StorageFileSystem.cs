@@ -62,10 +62,13 @@ namespace Nordeno.PluginSystem.Server
         /// </summary>
         public void Purge()
         {
-            if (Directory.Exists(_storageDirectory))
+            _commandQueue.ScheduleAction(() =>
             {
-                _commandQueue.ScheduleAction(() => Directory.Delete(_storageDirectory, true));
-            }
+                if (Directory.Exists(_storageDirectory))
+                {
+                    Directory.Delete(_storageDirectory, true);
+                }
+            });
         }
 
         /// <summary>

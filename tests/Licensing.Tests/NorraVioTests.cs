@@ -69,5 +69,16 @@ namespace Licensing.Tests
             Assert.Throws<NotImplementedException>(() => factory.Create(LicenseCheckerType.Product));
             Assert.Contains("No valid licence is available.", File.ReadAllText(logFile));
         }
+
+        [Fact]
+        public void AnArchiveReadsBackACharAboveTheSignedRange()
+        {
+            var stream = new MemoryStream();
+            new MfcArchive(stream, ArchiveOp.store).Write('\uFF21');
+            stream.Position = 0;
+            char read;
+            new MfcArchive(stream, ArchiveOp.load).Read(out read);
+            Assert.Equal('\uFF21', read);
+        }
     }
 }

@@ -64,5 +64,30 @@ namespace Licensing.Tests
             Assert.False(Reader.UnzipFile(path, "missing", out entry));
             File.Delete(path);
         }
+
+        private sealed class NodeTaker : ISaxPersist
+        {
+            public readonly System.Collections.Generic.List<string> EndTags = new System.Collections.Generic.List<string>();
+            public override bool HandleTag(string i_tag, MSaxReader i_reader)
+            {
+                if (i_tag == "Record")
+                {
+                    i_reader.GetCurrentNode();
+                }
+
+                return true;
+            }
+            public override void HandleEndTag(string i_endTag) { EndTags.Add(i_endTag); }
+        }
+
+        [Fact]
+        public void TheSaxReaderEndsANodeTakenWholeUnderItsOwnName()
+        {
+            var path = WriteContainer(Encoding.UTF8.GetBytes("<Records><Record><Id>1</Id></Record><Next></Next></Records>"), 0xC0FFEE);
+            var handler = new NodeTaker();
+            new MSaxReader().Parse(path, handler);
+            Assert.Equal(new[] { "Record", "Next", "Records" }, handler.EndTags);
+            File.Delete(path);
+        }
     }
 }

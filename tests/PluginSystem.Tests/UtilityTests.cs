@@ -83,12 +83,13 @@ namespace PluginSystem.Tests
             var definition = PluginDefinitionTests.WriteDefinition(_fixture.NewDirectory(), id, "Updated", "Updated.dll");
             var log = Path.Combine(temporary, "update.log");
 
-            PluginSystemFixture.Run("PluginSystemUpdate.exe", line => { }, new[] { "AddPlugin", definition, log }, temporary);
+            Assert.Equal(0, PluginSystemFixture.Run("PluginSystemUpdate.exe", line => { }, new[] { "AddPlugin", definition, log }, temporary));
             Assert.Contains("Updated", RegisteredNames());
-            PluginSystemFixture.Run("PluginSystemUpdate.exe", line => { }, new[] { "RemovePlugin", id.ToString(), log }, temporary);
+            Assert.Equal(0, PluginSystemFixture.Run("PluginSystemUpdate.exe", line => { }, new[] { "RemovePlugin", id.ToString(), log }, temporary));
             Assert.DoesNotContain("Updated", RegisteredNames());
 
             Assert.Equal(new[] { "Plugin added " + id, "Plugin removed " + id }, File.ReadAllLines(log));
+            Assert.Equal(1, PluginSystemFixture.Run("PluginSystemUpdate.exe", line => { }, new[] { "AddPlugin", definition + ".missing", log }, temporary));
         }
     }
 }

@@ -113,6 +113,12 @@ namespace FakePlugin.FormatVerificators
 					Trace.WriteLine("       No actual real platform");
 			}
 
+			if (expectedPlatform == null || actualPlatform == null)
+			{
+				_success = false;
+				return;
+			}
+
 			var expectedParts = new List<string>();
 			var actualParts = new List<string>();
 			if (expectedPlatform.GetNumParts() != actualPlatform.GetNumParts())

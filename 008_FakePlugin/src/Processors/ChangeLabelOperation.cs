@@ -15,6 +15,7 @@ namespace FakePlugin.Processors
 		{
 			Action mainAction = () =>
 			{
+				Exception error = null;
 				var thread = new Thread(() =>
 				{
 					try
@@ -47,12 +48,15 @@ namespace FakePlugin.Processors
 					catch (Exception exc)
 					{
 						MessageBox.Show(exc.Message);
+						error = exc;
 					}
 				});
 
 				thread.SetApartmentState(ApartmentState.STA);
 				thread.Start();
 				thread.Join();
+				if (error != null)
+					throw error;
 			};
 
 			return mainAction.BeginInvoke(asyncCallback, asyncState);

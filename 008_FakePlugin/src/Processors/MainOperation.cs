@@ -14,6 +14,7 @@ namespace FakePlugin.Processors
         {
             Action d = () =>
             {
+                Exception error = null;
                 System.Threading.Thread thread = new System.Threading.Thread(() =>
                 {
                     try
@@ -33,11 +34,14 @@ namespace FakePlugin.Processors
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.Message);
+                        error = ex;
                     }
                 });
                 thread.SetApartmentState(System.Threading.ApartmentState.STA);
                 thread.Start();
                 thread.Join();                
+                if (error != null)
+                    throw error;
             };
 
             return d.BeginInvoke(asyncCallback, asyncState);

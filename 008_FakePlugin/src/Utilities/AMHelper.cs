@@ -6,78 +6,86 @@ namespace FakePlugin.Utilities
     {
 	    public static bool TryGetFirstNotDummyPlatform(Database db, out Platform outPlatform)
 	    {
-		    var databaseExternalProperty = db.GenerateExternalProperties();
-			var size = db.GetNumPlatforms();
-			for (int i = 0; i < size; i++)
-			{
-				var platform = db.GetPlatform(i);
-				var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
-				if (!platformExternalProperty.HasProperty("IsDummy") ||
-				    !platformExternalProperty.GetProperty("IsDummy"))
+		    using (var databaseExternalProperty = db.GenerateExternalProperties())
+		    {
+				var size = db.GetNumPlatforms();
+				for (int i = 0; i < size; i++)
 				{
-					outPlatform = platform;
-					return true;
+					var platform = db.GetPlatform(i);
+					var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
+					if (!platformExternalProperty.HasProperty("IsDummy") ||
+					    !platformExternalProperty.GetProperty("IsDummy"))
+					{
+						outPlatform = platform;
+						return true;
+					}
 				}
-			}
 
-			outPlatform = null;
-			return false;
+				outPlatform = null;
+				return false;
+		    }
 		}
 		
 		public static bool OnlyDummyPlatform(Database db)
 	    {
-		    var databaseExternalProperty = db.GenerateExternalProperties();
-			var size = db.GetNumPlatforms();
-			for (int i = 0; i < size; i++)
-			{
-				var platform = db.GetPlatform(i);
-				var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
-				if (!platformExternalProperty.HasProperty("IsDummy") ||
-					!platformExternalProperty.GetProperty("IsDummy"))
-					return false;
-			}
+		    using (var databaseExternalProperty = db.GenerateExternalProperties())
+		    {
+				var size = db.GetNumPlatforms();
+				for (int i = 0; i < size; i++)
+				{
+					var platform = db.GetPlatform(i);
+					var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
+					if (!platformExternalProperty.HasProperty("IsDummy") ||
+						!platformExternalProperty.GetProperty("IsDummy"))
+						return false;
+				}
 			
-			return true;
+				return true;
+		    }
 		}
 
 	    public static int GetRealPlatformsNumber(Database db)
 	    {
 		    int realPlatformsNumber = 0;
-			var databaseExternalProperty = db.GenerateExternalProperties();
-			var size = db.GetNumPlatforms();
-			for (int i = 0; i < size; i++)
-		    {
-			    var platform = db.GetPlatform(i);
-			    var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
-			    if (platformExternalProperty.HasProperty("IsDummy") &&
-				    platformExternalProperty.GetProperty("IsDummy"))
+			using (var databaseExternalProperty = db.GenerateExternalProperties())
+			{
+				var size = db.GetNumPlatforms();
+				for (int i = 0; i < size; i++)
 			    {
-				    continue;
+				    var platform = db.GetPlatform(i);
+				    var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
+				    if (platformExternalProperty.HasProperty("IsDummy") &&
+					    platformExternalProperty.GetProperty("IsDummy"))
+				    {
+					    continue;
+				    }
+				    else
+				    {
+					    realPlatformsNumber++;
+				    }
 			    }
-			    else
-			    {
-				    realPlatformsNumber++;
-			    }
-		    }
-		    return realPlatformsNumber;
+			    return realPlatformsNumber;
+			}
 	    }
 	    
 	    public static int GetDummyPlatformsNumber(Database db)
 	    {
 		    int dummyPlatformsNumber = 0;
-		    var databaseExternalProperty = db.GenerateExternalProperties();
-		    var size = db.GetNumPlatforms();
-		    for (int i = 0; i < size; i++)
+		    using (var databaseExternalProperty = db.GenerateExternalProperties())
 		    {
-			    var platform = db.GetPlatform(i);
-			    var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
-			    if (platformExternalProperty.HasProperty("IsDummy") &&
-			        platformExternalProperty.GetProperty("IsDummy"))
+			    var size = db.GetNumPlatforms();
+			    for (int i = 0; i < size; i++)
 			    {
-				    dummyPlatformsNumber++;
+				    var platform = db.GetPlatform(i);
+				    var platformExternalProperty = databaseExternalProperty.GetProperties(platform);
+				    if (platformExternalProperty.HasProperty("IsDummy") &&
+				        platformExternalProperty.GetProperty("IsDummy"))
+				    {
+					    dummyPlatformsNumber++;
+				    }
 			    }
+			    return dummyPlatformsNumber;
 		    }
-		    return dummyPlatformsNumber;
 	    }
     }
 }

@@ -23,6 +23,7 @@ namespace Nordeno.PluginSystem
 				throw new InvalidOperationException("Other task is already running.");
 			}
 
+			Cancel();
 			_cancel = new CancellationTokenSource();
 			_task = Task.Factory.StartNew(action, _cancel.Token, options, TaskScheduler.Default);
 		}
@@ -34,6 +35,7 @@ namespace Nordeno.PluginSystem
 				throw new InvalidOperationException("Other task is already running.");
 			}
 
+			Cancel();
 			_cancel = new CancellationTokenSource();
 			_task = Task.Factory.StartNew(() => action(_cancel.Token), _cancel.Token, options, TaskScheduler.Default);
 		}
@@ -45,7 +47,14 @@ namespace Nordeno.PluginSystem
 				if (_task != null)
 				{
 					_cancel.Cancel();
-					_task.Wait();
+					try
+					{
+						_task.Wait();
+					}
+					catch (AggregateException)
+					{
+					}
+
 					_task.Dispose();
 					_task = null;
 				}

@@ -138,8 +138,8 @@ namespace Nordeno.PluginSystem
 					++counter;
 				}
 
-				// If counter is even so add a double quotes, else escape it.
-				commandLine += (counter % 2 == 0) ? '\"' + argument + '\"' : '\"' + argument + "\\\"";
+				// Double them, so that the closing double quotes are not escaped.
+				commandLine += '\"' + argument + new string('\\', counter) + '\"';
 			}
 			else
 			{
@@ -151,7 +151,7 @@ namespace Nordeno.PluginSystem
 
 		public static string Compose(System.Collections.Generic.IEnumerable<string> args)
 		{
-			return args.Any() ? args.Aggregate((result, next) => AppendArgument(result, next)) : String.Empty;
+			return args.Any() ? args.Aggregate(String.Empty, AppendArgument) : String.Empty;
 		}
 	}
 }

@@ -115,7 +115,7 @@ namespace Nordeno.PluginSystem
 						{
 							if (IgnoreOutdated)
 							{
-								return;
+								continue;
 							}
 
 							throw new InvalidOperationException("Outdated message arrived.");
@@ -134,20 +134,6 @@ namespace Nordeno.PluginSystem
 								throw new InvalidOperationException("Duplicate message arrived.");
 							}
 						}
-
-						while (orderedMessages.Any())
-						{
-							message = orderedMessages.First();
-							if (!comparer.IsFollower(before, message))
-							{
-								break;
-							}
-
-							orderedMessages.Remove(message);
-							before = message;
-
-							RaiseMessageArrived(message);
-						}
 					}
 					else
 					{
@@ -164,6 +150,20 @@ namespace Nordeno.PluginSystem
 								throw new InvalidOperationException("Duplicate message arrived.");
 							}
 						}
+					}
+
+					while (before != null && orderedMessages.Any())
+					{
+						message = orderedMessages.First();
+						if (!comparer.IsFollower(before, message))
+						{
+							break;
+						}
+
+						orderedMessages.Remove(message);
+						before = message;
+
+						RaiseMessageArrived(message);
 					}
 				}
 

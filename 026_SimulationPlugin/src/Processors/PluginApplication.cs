@@ -65,8 +65,14 @@ namespace SimulationPlugin.Processors
                 return;
             }
 
-            runner.RunSimulation(tmp_file_name, ResultLoader, magicsContext, runAutorepair);
-            File.Delete(tmp_file_name);
+            try
+            {
+                runner.RunSimulation(tmp_file_name, ResultLoader, magicsContext, runAutorepair);
+            }
+            finally
+            {
+                File.Delete(tmp_file_name);
+            }
         }
         public void AddCalibrationPart()
         {
@@ -86,8 +92,14 @@ namespace SimulationPlugin.Processors
                 File.Delete(tmp_file_name);
                 return;
             }
-            runner.AddCalibrationPart(tmp_file_name, ResultLoader, magicsContext);
-            File.Delete(tmp_file_name);
+            try
+            {
+                runner.AddCalibrationPart(tmp_file_name, ResultLoader, magicsContext);
+            }
+            finally
+            {
+                File.Delete(tmp_file_name);
+            }
         }
         public void RunCalibration()
         {
@@ -141,8 +153,14 @@ namespace SimulationPlugin.Processors
             _InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = magicsContext.Hwnd };
 
-            runner.RunSaveDeformedPart(tmp_file_name, ResultLoader, magicsContext);
-            File.Delete(tmp_file_name);
+            try
+            {
+                runner.RunSaveDeformedPart(tmp_file_name, ResultLoader, magicsContext);
+            }
+            finally
+            {
+                File.Delete(tmp_file_name);
+            }
         }
         public void RunManualSimulation()
         {
