@@ -5,11 +5,11 @@ namespace AutomationModule.ContextHelp
 {
     public static class ContextExtensions
     {
-        public static Task<int> RunScriptAsTransaction(this DbContext context, string scriptContent)
+        public static async Task<int> RunScriptAsTransaction(this DbContext context, string scriptContent)
         {
             using (var transaction = context.Database.BeginTransaction())
             {
-                var result = context.Database.ExecuteSqlCommandAsync(scriptContent);
+                var result = await context.Database.ExecuteSqlCommandAsync(scriptContent);
                 transaction.Commit();
                 return result;
             }

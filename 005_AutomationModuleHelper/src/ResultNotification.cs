@@ -5,7 +5,6 @@
 using Nordeno.PluginSystem.Plugin.Helper;
 using System;
 using System.IO;
-using System.Threading.Tasks;
 using Strings;
 
 namespace AutomationModule.Helper
@@ -34,12 +33,16 @@ namespace AutomationModule.Helper
             // matched.
             var dateTime = DateTime.Now.Ticks;
 
-            // On failure the input file is copied to the expected name on a background task that
-            // is not awaited, so false is returned without waiting for the copy.
-            Task.Run(() =>
+            // On failure the input file is copied to the expected name before false is returned, so
+            // a run that starts next finds the copy in place; a failed copy is logged.
+            try
             {
                 File.Copy(inputFileName, expectedFileName);
-            });
+            }
+            catch (Exception exception)
+            {
+                _pluginLogger.Error(exception.Message, exception);
+            }
             _pluginLogger.Error(string.Format(StringTable.GetString61(), expectedFileName, dateTime), Array.Empty<object>());
             // A null opener with log visibility set to true gives a dialog whose only extra button
             // opens the log.

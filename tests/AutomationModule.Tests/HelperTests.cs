@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using AutomationModule.Helper;
+using AutomationModule.Helper.ActionManagement;
 using AutomationModule.Helper.PackageManagement;
 using AutomationModule.Helper.SchemaManagement;
 using AutomationModule.Helper.ScriptManagement;
@@ -120,6 +121,46 @@ namespace AutomationModule.Tests
             var validator = _container.Resolve<IPackageValidator>();
             Assert.Equal(SignatureValidationResult.NoSignature, validator.ValidateSignature(typeof(HelperTests).Assembly.Location));
             Assert.Equal(SignatureValidationResult.FileNotFound, validator.ValidateSignature(_logFile + ".dll"));
+        }
+
+        [Fact]
+        public void FilesInSiblingFoldersArePlacedBelowTheFolderTheyShare()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "package");
+            var (folder, relativePaths) = FilePathAnalysis.GetRelativePaths(new[] { Path.Combine(root, "a", "x.py"), Path.Combine(root, "b", "y.py") });
+            Assert.Equal(root, folder);
+            Assert.Equal(new[] { Path.Combine("a", "x.py"), Path.Combine("b", "y.py") }, relativePaths);
+        }
+
+        [Fact]
+        public async Task ADefinitionWithoutTheExpectedInputFileIsReportedInvalid()
+        {
+            var definition = Definition.Replace(@"""inputFiles"": { ""input""", @"""inputFiles"": { ""model""");
+            var (valid, _) = await new SchemaContentValidator(_container.Resolve<ISchemaManagerFactory>()).Validate(new MemoryStream(Encoding.UTF8.GetBytes(definition)), "label_parts.py");
+            Assert.False(valid);
+        }
+
+        private sealed class SilentNotification : IUserNotification
+        {
+            public void Info(string message) { }
+            public void ReportInfo(string message, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening = null, bool logButtonVisibility = false) { }
+            public void Warn(string warningMessage, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening = null, bool logButtonVisibility = false) { }
+            public void ReportError(string errorMessage, string buttonMessage, IFileOrFolderOpening fileOrFolderOpening = null, bool logButtonVisibility = false) { }
+        }
+
+        [Fact]
+        public void AScriptWithoutOutputHasTheInputCopiedInItsPlaceAndAFailedCopyLogged()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            var input = Path.Combine(folder, "scene.matamx");
+            File.WriteAllText(input, "scene");
+            var notification = new ResultNotification(new SilentNotification(), _container.Resolve<IPluginLogger>());
+
+            Assert.False(notification.NotifyUserAboutResult(Path.Combine(folder, "result.matamx"), input));
+            Assert.Equal("scene", File.ReadAllText(Path.Combine(folder, "result.matamx")));
+            Assert.False(notification.NotifyUserAboutResult(Path.Combine(folder, "other.matamx"), Path.Combine(folder, "missing.matamx")));
+            Assert.Contains("missing.matamx", File.ReadAllText(_logFile));
+            Directory.Delete(folder, true);
         }
     }
 }

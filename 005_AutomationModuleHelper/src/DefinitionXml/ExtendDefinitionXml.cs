@@ -53,7 +53,7 @@ public class ExtendDefinitionXml
             var scriptTemplateNode = xmlDoc.SelectSingleNode("/Definitions/ScriptTemplate");
             if (scriptTemplateNode != null)
             {
-                var newNode = xmlDoc.CreateElement(newScriptName.Replace(" ", "").Replace("Script", "_") + "_" + scriptGuid);
+                var newNode = xmlDoc.CreateElement("Script_" + scriptGuid.ToString().ToUpper());
                 automationScriptsNode.AppendChild(newNode);
 
                 var idNode = xmlDoc.CreateElement("ID");
@@ -156,7 +156,7 @@ public class ExtendDefinitionXml
 
     private static void ExecuteCommand(string filenameApplicationToRun, string argument)
     {
-        var process = new Process
+        using var process = new Process
         {
             StartInfo =
             {
@@ -170,8 +170,9 @@ public class ExtendDefinitionXml
         };
 
         process.Start();
+        var error = process.StandardError.ReadToEndAsync();
         process.StandardOutput.ReadToEnd();
-        process.StandardError.ReadToEnd();
+        error.Wait();
         process.WaitForExit();
     }
 }

@@ -28,8 +28,8 @@ namespace AutomationModule.Helper.MessageDialogBehaviour
             _pluginLogger = pluginLogger;
             _title = title;
             _message = message;
-            _bbuttonDescription = (Translation.Dialog_General_Refuse, ActionTriggeredButtonA);
-            _cbuttonDescription = (Translation.Dialog_General_Accept, ActionTriggeredButtonB);
+            _bbuttonDescription = (Translation.Dialog_General_Accept, ActionTriggeredButtonA);
+            _cbuttonDescription = (Translation.Dialog_General_Refuse, ActionTriggeredButtonB);
             _profileId = profileId;
         }
 

@@ -55,8 +55,14 @@ namespace AutomationModule.Helper.MessageDialogBehaviour
         {
             pluginLog.Info(Messages.DeleteScriptDialogBehaviour_DescriptionClicked);
             Mouse.OverrideCursor = Cursors.Wait;
-            DeleteFileAndDbEntry();
-            Mouse.OverrideCursor = null;
+            try
+            {
+                DeleteFileAndDbEntry();
+            }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
             pluginLog.Info(Messages.DeleteScriptDialogBehaviour_ScriptDeleted);
         }
 

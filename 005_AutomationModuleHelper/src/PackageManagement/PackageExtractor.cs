@@ -60,16 +60,11 @@ namespace AutomationModule.Helper.PackageManagement
 
         public async Task UnzipFile(string zipFile, string path)
         {
-            try
+            if (File.Exists(zipFile))
             {
-                if (File.Exists(zipFile))
-                {
-                    await Task.Run(() => ZipFile.ExtractToDirectory(zipFile, path));
-                    File.Delete(zipFile);
-                }
+                await Task.Run(() => ZipFile.ExtractToDirectory(zipFile, path));
+                File.Delete(zipFile);
             }
-            catch (Exception){}
-
         }
     }
 }

@@ -25,10 +25,10 @@ namespace AutomationModule.Helper.SchemaManagement
             var schema = schemaManager.GetSchemaDefinition();
             if (schema.FileName?.ToLower() != pythonFileName.ToLower())
                 return (false, HelperFunctionResources.file_name_mismatch + schema.FileName + HelperFunctionResources.file_name_mismatch2 + pythonFileName);
-            var inputFormat = schema.Contract?.InputFiles?[HelperFunctionResources.key_inputCsv]?.Format;
+            var inputFormat = schema.Contract?.InputFiles?.FirstOrDefault(file => file.Key == HelperFunctionResources.key_inputCsv).Value?.Format;
             if (inputFormat?.ToLower() != HelperFunctionResources.TEXT)
                 return (false, HelperFunctionResources.input_file_format + inputFormat + HelperFunctionResources.input_file_format2);
-            var outputFormat = schema.Contract?.OutputFiles[HelperFunctionResources.key_outputJson].Format;
+            var outputFormat = schema.Contract?.OutputFiles?.FirstOrDefault(file => file.Key == HelperFunctionResources.key_outputJson).Value?.Format;
             if (outputFormat?.ToLower() != HelperFunctionResources.TEXT)
                 return (false, HelperFunctionResources.output_file_format + outputFormat + HelperFunctionResources.input_file_format2);
             var parameterNames = schema.Contract?.ParameterSchema?.Properties.Select(x => x.Value.Type).ToList();

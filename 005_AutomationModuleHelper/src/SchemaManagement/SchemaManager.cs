@@ -119,7 +119,7 @@ namespace AutomationModule.Helper.SchemaManagement
                 }
 
                 string contractParameterStructure = sd.Contract.InputFiles["input"].Format.ToLowerInvariant();
-                string contractDescriptionStructure = sd.Contract.InputFiles["input"].Format.ToLowerInvariant();
+                string contractDescriptionStructure = sd.Contract.OutputFiles["output"].Format.ToLowerInvariant();
 
                 if (contractParameterStructure != "csv" || contractDescriptionStructure != "csv")
                 {
@@ -202,9 +202,7 @@ namespace AutomationModule.Helper.SchemaManagement
 
         private static bool ValidatePropertyDefinitionNaming(string parameterName)
         {
-            string parameterNameToLower = parameterName.ToLowerInvariant();
-
-            return IsUnderlineOrLowercase(parameterNameToLower) && AllLettersAreInLowerCaseOrUnderline(parameterNameToLower);
+            return IsUnderlineOrLowercase(parameterName) && AllLettersAreInLowerCaseOrUnderline(parameterName);
         }
 
         private static bool ValidateFileProperty(PropertyDefinition pd)

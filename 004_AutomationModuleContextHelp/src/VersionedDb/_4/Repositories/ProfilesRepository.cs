@@ -74,9 +74,10 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
                 return null;
             }
 
-            // Id and LastSelectionDate are not copied, so this result carries 0 and null for them.
+            // LastSelectionDate is not copied, so this result carries null for it.
             return new FullProfileDescription
             {
+                Id = foundProfile.Id,
                 IsDefault = foundProfile.IsDefault,
                 IsFavorite = foundProfile.IsFavorite,
                 Content = foundProfile.Content,
