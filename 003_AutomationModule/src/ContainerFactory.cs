@@ -38,7 +38,7 @@ namespace AutomationModule
             var filename1 = Environment.ExpandEnvironmentVariables(AppConstants.BistContextEnvironmentPath);
             var filename2 = Environment.ExpandEnvironmentVariables(AppConstants.ContextPath);
 
-            if (File.Exists(filename1))
+            if (File.Exists(filename1) && !File.Exists(filename2))
             {
                 File.Move(filename1, filename2);
             }

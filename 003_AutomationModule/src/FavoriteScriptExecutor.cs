@@ -202,7 +202,7 @@ namespace AutomationModule
                         this.logger.Error(Resources.FavoriteScriptExecutorRunScriptException, exception);
                         this.userNotification.ReportError(
                             Resources.FavoriteScripExecutorRunScriptUserNotificationExecutionError,
-                            Resources.FavoriteScriptExecutorRunScriptExceptionReport + progressDialogResult.Content);
+                            Resources.FavoriteScriptExecutorRunScriptExceptionReport + progressDialogResult?.Content);
                     }
                 },
                 new ProgressDialogSettings(

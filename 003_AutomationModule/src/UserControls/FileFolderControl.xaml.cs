@@ -123,7 +123,7 @@ namespace AutomationModule.UserControls
 
             const string trimSeparetor = @"\...\";
 
-            filename = Path.DirectorySeparatorChar.ToString() + Path.GetFileName(path);
+            filename = Path.GetFileName(path);
             directory = Path.GetDirectoryName(path);
 
             if (path.Length * fontSize / 2 < pixelSize)

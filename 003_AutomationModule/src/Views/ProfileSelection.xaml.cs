@@ -66,7 +66,7 @@ namespace AutomationModule.Views
             CheckClosingCondition();
         }
 
-        private void ProfileSelection_Loaded(object sender, RoutedEventArgs e)
+        private async void ProfileSelection_Loaded(object sender, RoutedEventArgs e)
         {
             _pluginLogger.Info(LogMessages.ProfileSelectionWindowLoaded);
 
@@ -84,7 +84,7 @@ namespace AutomationModule.Views
 
             _wasInitialized = true;
 
-            var canContinue = DetermineWindowClosingRequired().GetAwaiter().GetResult();
+            var canContinue = await DetermineWindowClosingRequired();
 
             _windowCloseRequested = !canContinue;
 
@@ -105,7 +105,7 @@ namespace AutomationModule.Views
             {
                 _pluginLogger.Info(LogMessages.OnlyOneProfileAvailable);
                 Hide();
-                ConfirmClicked().GetAwaiter().GetResult();
+                await ConfirmClicked();
             }
             else
             {
@@ -189,9 +189,9 @@ namespace AutomationModule.Views
             Close();
         }
 
-        private void ConfirmButton_Click(object sender, RoutedEventArgs e)
+        private async void ConfirmButton_Click(object sender, RoutedEventArgs e)
         {
-            ConfirmClicked().GetAwaiter().GetResult();
+            await ConfirmClicked();
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)

@@ -191,7 +191,7 @@ namespace AutomationModule.Views
             {
                 _sharedData.DataBaseId = dataBaseId;
 
-                if (Directory.GetFiles(_sharedData.CurrentExecutionFolder) == null ||
+                if (!Directory.Exists(_sharedData.CurrentExecutionFolder) ||
                     Directory.GetFiles(_sharedData.CurrentExecutionFolder).Length == 0)
                 {
                     Directory.CreateDirectory(_sharedData.CurrentExecutionFolder);
@@ -437,7 +437,7 @@ namespace AutomationModule.Views
             var runEnabled = RunButton.IsEnabled;
             var cancelEnabled = CancelButton.IsEnabled;
 
-            if (key == Key.Cancel)
+            if (key == Key.Escape)
             {
                 if (cancelEnabled)
                 {
@@ -624,7 +624,7 @@ namespace AutomationModule.Views
                 .ToDictionary(p => p.Key, p => ControlExtensions.GetContentValue(p.Content.Content as Control));
 
             return viewParameters.Count != savedParameters.Count ||
-                   savedParameters.Any(s => viewParameters[s.Key].ToString() != s.Value.ToString());
+                   savedParameters.Any(s => !viewParameters.TryGetValue(s.Key, out var value) || value?.ToString() != s.Value?.ToString());
         }
 
         /// <summary>

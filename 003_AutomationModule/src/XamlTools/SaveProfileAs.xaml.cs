@@ -41,8 +41,10 @@ namespace AutomationModule.XamlTools
 
         private async Task ValidateObjectName(long scriptId, string profileName)
         {
+            // Looked up on a pool thread and waited for here, so the callers that wait for this
+            // method on the UI thread never wait for a continuation that needs that thread.
             FullProfileDescription profile = 
-                await _profilesRepository.GetProfile(scriptId, profileName);
+                Task.Run(() => _profilesRepository.GetProfile(scriptId, profileName)).GetAwaiter().GetResult();
             string message = string.Empty;
             _isValid = true;
             
@@ -149,7 +151,7 @@ namespace AutomationModule.XamlTools
             var isEnabled = ButtonSave.IsEnabled;
             switch (key)
             {
-                case Key.Cancel:
+                case Key.Escape:
                     CancelName(sender, e);
                     e.Handled = true;
                     break;
