@@ -41,7 +41,7 @@ namespace Bootstrapper
                 data.Packages[i] = new Package
                 {
                     Id = elements[i].Attributes["Package"].Value,
-                    DisplayName = elements[i].Attributes["DisplayName"].Value,
+                    DisplayName = elements[i].Attributes["DisplayName"]?.Value,
                     Vital = elements[i].Attributes["Vital"].Value == "yes"
                 };
             }

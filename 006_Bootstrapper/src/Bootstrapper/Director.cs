@@ -301,7 +301,7 @@ namespace Bootstrapper
         {
             if (_application.Engine.StringVariables.Contains("GetInstalledProductVersion"))
             {
-                var variableDefinitions = _application.Engine.StringVariables["GetInstalledProductVersion"].Split(';');
+                var variableDefinitions = _application.Engine.StringVariables["GetInstalledProductVersion"].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var variableDefinition in variableDefinitions)
                 {
                     var definition = variableDefinition.Split(',');

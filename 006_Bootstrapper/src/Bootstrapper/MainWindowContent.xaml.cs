@@ -105,24 +105,21 @@ namespace Bootstrapper
                     break;
             }
 
-            if (buttons != default(MessageBoxButton))
+            var result = MessageBoxResult.None;
+
+            // CheckInvokeOnUI runs the action before it returns, either directly or through a
+            // blocking Invoke, so result is already filled in when it is read below.
+            DispatcherHelper.CheckInvokeOnUI(() =>
             {
-                var result = MessageBoxResult.None;
+                result = MessageBox.Show(this._parent, e.ErrorMessage, this._parent.Title, buttons, MessageBoxImage.Error);
+            });
 
-                // CheckInvokeOnUI runs the action before it returns, either directly or through a
-                // blocking Invoke, so result is already filled in when it is read below.
-                DispatcherHelper.CheckInvokeOnUI(() =>
-                {
-                    result = MessageBox.Show(this._parent, e.ErrorMessage, this._parent.Title, buttons, MessageBoxImage.Error);
-                });
-
-                // The MessageBoxButton values (OKCancel 1, YesNoCancel 3, YesNo 4) equal the hint
-                // codes chosen above. The answer reaches the engine by casting its numeric value;
-                // for example, MessageBoxResult.Yes is 6.
-                if ((e.UIHint & 0xF) == (int)buttons)
-                {
-                    e.Result = (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Result)result;
-                }
+            // The MessageBoxButton values (OKCancel 1, YesNoCancel 3, YesNo 4) equal the hint
+            // codes chosen above. The answer reaches the engine by casting its numeric value;
+            // for example, MessageBoxResult.Yes is 6.
+            if ((e.UIHint & 0xF) == (int)buttons)
+            {
+                e.Result = (Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Result)result;
             }
         }
 

@@ -20,9 +20,9 @@ namespace Zendeno.ControlLibrary {
         #region Converter
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-            // ToString is called directly, so the value must be non-null. An enum value compares
-            // by its member name, so Installing matches the parameter "installing".
-            var s1 = value.ToString();
+            // A null value compares as a null string. An enum value compares by its member name, so
+            // Installing matches the parameter "installing".
+            var s1 = value?.ToString();
             // A parameter that is not a string becomes null here and so never matches.
             var s2 = parameter as string;
 
