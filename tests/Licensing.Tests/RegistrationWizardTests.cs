@@ -107,5 +107,21 @@ namespace Licensing.Tests
             Assert.Equal(new[] { "ABCD-EFGH-IJKL-MNOP" }, answer.CCKeys.Values);
             Assert.Equal(new[] { ("DEMO", "2.1", false), ("EXTRA", "1.0", true) }, answer.Licenses.Licenses.Select(l => (l.Name, l.Version, l.UseFls)));
         }
+
+        [Fact]
+        public void TheInformationPageSortsBeforeItsModulesHaveLoaded()
+        {
+            using (var context = new Context(Reader.ReadFromFile(WriteInput(Input.Replace("<ParentWindow>4242</ParentWindow>", ""))), new ViewDispatcher(Dispatcher.CurrentDispatcher)))
+            {
+                var page = new Nordeno.Licensing.RegistrationWizard.InformationPage.InformationPageViewModel(context) { SortBy = "Status" };
+                Assert.Empty(page.Modules);
+            }
+        }
+
+        [Fact]
+        public void ModuleVersionsSortByTheValueOfTheirLongNumbers()
+        {
+            Assert.True(Nordeno.UI.VisualComponents.Behaviors.NaturalOrder.Compare("build 4294967296", "build 1") > 0);
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Connect
         public event Action<string[]> AddressesUpdated
         {
             add { _addressesUpdated += value; }
-            remove { _addressesUpdated = null; }
+            remove { _addressesUpdated -= value; }
         }
         
         public void Reset()

@@ -18,7 +18,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Connect
         public event Action NextEnabledChanged
         {
             add { _nextEnabledChanged += value; }
-            remove { _nextEnabledChanged = null; }
+            remove { _nextEnabledChanged -= value; }
         }
         
         public void NavigateToConnectPage()

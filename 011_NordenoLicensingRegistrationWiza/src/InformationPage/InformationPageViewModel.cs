@@ -335,7 +335,7 @@ namespace Nordeno.Licensing.RegistrationWizard.InformationPage
                 {
                     SystemID = systemID ?? Texts.UnableToRetrieve;
                     ActiveIdentificationCodes = identificationCodes;
-                    Servers = Uri.Parse(servers);
+                    Servers = Uri.Parse(servers ?? new string[] { });
                     UpdateModules(modules ?? new ModuleInformation[] { });
                     IsLoading = false;
                 });
@@ -344,7 +344,7 @@ namespace Nordeno.Licensing.RegistrationWizard.InformationPage
 
         private void SetModules(Module[] modules)
         {
-            _modules = GetSortedModules(modules);
+            _modules = GetSortedModules(modules ?? new Module[] { });
             RaisePropertyChanged(nameof(Modules));   
         }
         

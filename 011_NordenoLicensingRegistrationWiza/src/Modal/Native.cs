@@ -56,6 +56,9 @@ namespace Nordeno.Licensing.RegistrationWizard.Modal
 		[DllImport("user32.dll")]
 		public static extern IntPtr GetDC(IntPtr hWnd);
 
+		[DllImport("user32.dll")]
+		public static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
 		[DllImport("gdi32.dll")]
 		public static extern int GetDeviceCaps(IntPtr hdc, DeviceCap index);
 	}

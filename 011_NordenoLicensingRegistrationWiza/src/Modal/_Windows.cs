@@ -122,6 +122,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Modal
 				return;
 
 			Native.EnableWindow(_windowHandle, true);
+			_disabled = false;
 		}
 
 		public void Dispose()

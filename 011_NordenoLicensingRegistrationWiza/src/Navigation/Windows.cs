@@ -231,6 +231,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Navigation
 				return 96;
 
 			var dpi = Native.GetDeviceCaps(dc, Native.DeviceCap.LOGPIXELSX);
+			Native.ReleaseDC(handle, dc);
 
 			if (dpi == 0)
 				return 96;
@@ -267,7 +268,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Navigation
 
 			if (w > screenRect.Width)
 			{
-				x = screenRect.X + 0.5 * screenRect.Width;
+				x = screenRect.X + 0.5 * (screenRect.Width - w);
 			}
 			else if (x < screenRect.X)
 			{
@@ -280,7 +281,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Navigation
 
 			if (h > screenRect.Height)
 			{
-				y = screenRect.Y + 0.5 * screenRect.Height;
+				y = screenRect.Y + 0.5 * (screenRect.Height - h);
 			}
 			else if (y < screenRect.Y)
 			{

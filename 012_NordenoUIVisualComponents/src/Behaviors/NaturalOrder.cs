@@ -28,7 +28,7 @@ namespace Nordeno.UI.VisualComponents.Behaviors
         public static int Compare(string a, string b) => Compare(a, b, CultureInfo.InvariantCulture);
 
         /// <summary>
-        /// Example: 'file2' vs 'file10' matches 'file', then 2 - 10 gives -8. With separator '.',
+        /// Example: 'file2' vs 'file10' matches 'file', then 2 &lt; 10 gives -1. With separator '.',
         /// '1.5' vs '1.25' has equal integer parts, so the fractions 0.5 and 0.25 decide and the
         /// result is 1. 'v1' vs 'v1.2' returns -1 because only the second has a separator.
         /// </summary>
@@ -47,12 +47,12 @@ namespace Nordeno.UI.VisualComponents.Behaviors
 
                 if (char.IsDigit(ca) && char.IsDigit(cb))
                 {
-                    int na = ParseNaturalInt(ref ia, a, la);
-                    int nb = ParseNaturalInt(ref ib, b, lb);
+                    long na = ParseNaturalInt(ref ia, a, la);
+                    long nb = ParseNaturalInt(ref ib, b, lb);
 
                     // Leading zeros make no difference: '01' and '1' both parse to 1.
                     if (na != nb)
-                        return na - nb;
+                        return na.CompareTo(nb);
 
                     var ha = isSeparatorAt(ia, a, la, ref separator);
                     var hb = isSeparatorAt(ib, b, lb, ref separator);
@@ -100,9 +100,9 @@ namespace Nordeno.UI.VisualComponents.Behaviors
             return 1;
         }
 
-        private static int ParseNaturalInt(ref int index, string source, int n)
+        private static long ParseNaturalInt(ref int index, string source, int n)
         {
-            int result = 0;
+            long result = 0;
 
             for (; index < n; index++)
             {

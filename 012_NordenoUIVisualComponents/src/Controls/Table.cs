@@ -126,14 +126,16 @@ namespace Nordeno.UI.VisualComponents.Controls
         }
 
         /// <summary>
-        /// The default value is a single TableMetadata created once at registration, so every table
-        /// without a local value gets that same instance and therefore the same SelectedRow.
+        /// A table without a local value is given a TableMetadata of its own when it is first read,
+        /// so each table keeps its own SelectedRow.
         /// </summary>
         public static readonly DependencyProperty MetadataProperty =
-            DependencyProperty.RegisterAttached("Metadata", typeof(TableMetadata), typeof(Table), new FrameworkPropertyMetadata(new TableMetadata()));
+            DependencyProperty.RegisterAttached("Metadata", typeof(TableMetadata), typeof(Table), new FrameworkPropertyMetadata(null));
 
         public static TableMetadata GetMetadata(DependencyObject @object)
         {
+            if (@object.GetValue(MetadataProperty) == null)
+                SetMetadata(@object, new TableMetadata());
             return @object.GetValue(MetadataProperty) as TableMetadata;
         }
 
@@ -301,7 +303,7 @@ namespace Nordeno.UI.VisualComponents.Controls
                         // is.
                         UIElement itemRow(UIElement e)
                         {
-                            if (GetRowOf(e) == table)
+                            if (e == null || GetRowOf(e) == table)
                                 return e;
 
                             if (e is ContentPresenter presenter)
@@ -313,7 +315,7 @@ namespace Nordeno.UI.VisualComponents.Controls
                         }
 
                         return itemRow(element);
-                    }).ToArray();
+                    }).Where(row => row != null).ToArray();
 
             // Anything other than an ItemsControl yields no rows, so the loops in the handlers
             // then change nothing.
@@ -352,7 +354,7 @@ namespace Nordeno.UI.VisualComponents.Controls
                 {
                     bool hit = i == element || i == metadata.SelectedRow;
                     SetIsSelected(i, inside || hit);
-                    if (hit)
+                    if (hit && element != metadata.SelectedRow)
                         inside = !inside;
                 }
             }
@@ -406,7 +408,7 @@ namespace Nordeno.UI.VisualComponents.Controls
                 {
                     bool hit = i == element || i == metadata.SelectedRow;
                     SetIsOver(i, inside || hit);
-                    if (hit)
+                    if (hit && element != metadata.SelectedRow)
                         inside = !inside;
                 }
             }
@@ -462,8 +464,7 @@ namespace Nordeno.UI.VisualComponents.Controls
     }
 
     /// <summary>
-    /// Holds the anchor row that Shift ranges start from; it is one object for every table sharing
-    /// the default Metadata value.
+    /// Holds the anchor row that Shift ranges start from, one object per table.
     /// </summary>
     public class TableMetadata
     {

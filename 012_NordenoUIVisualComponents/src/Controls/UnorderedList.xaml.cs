@@ -3,6 +3,7 @@
  * a horizontal StackPanel; XAML content is routed to Items through the ContentProperty attribute.
  */
 using System.Collections;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -17,28 +18,29 @@ namespace Nordeno.UI.VisualComponents.Controls
     public partial class UnorderedList : UserControl
     {
         /// <summary>
-        /// The backing property is typed UIElement[], so any value given here must be a UIElement
-        /// array.
+        /// Any list of elements; XAML content is added to the collection that each instance starts
+        /// with.
         /// </summary>
         public IList Items
         {
-            get { return GetValue(ItemsProperty) as UIElement[]; }
+            get { return (IList)GetValue(ItemsProperty); }
             set { SetValue(ItemsProperty, value); }
         }
 
         // Using a DependencyProperty as the backing store for Items.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty ItemsProperty = DependencyProperty.Register(
             "Items",
-            typeof(UIElement[]),
+            typeof(IList),
             typeof(UnorderedList),
-            new PropertyMetadata(new UIElement[0]));
+            new PropertyMetadata(null));
 
         /// <summary>
-        /// The default is one empty array created at registration and shared by every instance.
+        /// Each instance starts with an empty collection of its own.
         /// </summary>
         public UnorderedList()
         {
             this.InitializeComponent();
+            this.Items = new ObservableCollection<UIElement>();
         }
     }
 }
