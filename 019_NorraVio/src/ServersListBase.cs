@@ -86,9 +86,9 @@ namespace NorraVio
 
             try
             {
-                RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
+                using RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 
-                RegistryKey lsKey = key.OpenSubKey(keyName);
+                using RegistryKey lsKey = key.OpenSubKey(keyName);
                 if (lsKey == null)
                 {
                     return false;
