@@ -47,8 +47,8 @@ namespace Nordeno.PluginSystem.Agent {
 		public void Start() {
 			string hostPath = HostConfiguration.GetHostPath(_processorArchitecture);
 			var hostContext = new PluginHost.HostExecutionContext {HostId = _hostId};
-			var readyEvent = CrossProcessEvent.Create(HostConfiguration.GetReadyEventName(_hostId.ToString()));
-			_stopEvent = CrossProcessEvent.Create(HostConfiguration.GetStopEventName(_hostId.ToString()));
+			var readyEvent = CrossProcessEvent.Create(HostConfiguration.GetReadyEventName(_hostId));
+			_stopEvent = CrossProcessEvent.Create(HostConfiguration.GetStopEventName(_hostId));
 			Trace.TraceInformation("Launching '{0}' in a separate process...", hostPath);
 			_task = Task.Factory.StartNew(() => {
 				// This value is reported when no exit code is obtained; an exception replaces it

@@ -49,13 +49,13 @@ namespace Nordeno.PluginSystem.Agent
         /// </summary>
         public void Dispose()
         {
-            StopAgent();
+            StopHost();
         }
 
         /// <summary>
         /// Closes the communication channel between the plug-in host and the agent, and stops the host process.
         /// </summary>
-        private void StopAgent()
+        private void StopHost()
         {
             // Close the channel.
             if (_hostChannel != null)
@@ -105,7 +105,7 @@ namespace Nordeno.PluginSystem.Agent
                 {
                     if (_hostChannel == null || _hostChannel.State == CommunicationState.Faulted)
                     {
-                        StopAgent();
+                        StopHost();
 
                         _hostProcess = new PluginHostProcess(_processorArchitecture);
                         _hostProcess.Start();

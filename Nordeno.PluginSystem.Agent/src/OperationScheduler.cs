@@ -68,8 +68,7 @@ namespace Nordeno.PluginSystem.Agent
         /// <param name="operationId">Operation identifier.</param>
         public Operation OpenOperation(Guid operationId)
         {
-            var operation = GetOperation(operationId);
-            return operation;
+            return GetOperation(operationId);
         }
 
         /// <summary>
