@@ -9,7 +9,7 @@ namespace AutomationModule
     {
         public const string AdministratePythonScriptsId = ProcessorIds.Manage;
 
-        public const string ProfileSelectionid = ProcessorIds.Favorite;
+        public const string ProfileSelectionId = ProcessorIds.Favorite;
 
         public const string UserManualId = ProcessorIds.Manual;
 

@@ -57,7 +57,7 @@ namespace AutomationModule.Views
         private readonly ISaveProfileAsFactory _saveProfileAsFactory;
         private readonly IMessageDialogFactory _messageDialogFactory;
         private readonly IImportedScriptRepository _importedScriptRepository;
-        private readonly IScriptExecutor _magicsExecutor;
+        private readonly IScriptExecutor _scriptExecutor;
         private readonly IPluginFileManagement _automationModuleFileManagement;
         private readonly IResultNotification _resultNotification;
         private readonly IScriptOutputReporter _scriptOutputReporter;
@@ -74,7 +74,7 @@ namespace AutomationModule.Views
         private List<FullProfileDescription> _profileNames;
         private readonly long _dataBaseId;
         private bool _closePopUpVisible;
-        private bool _isInCreatingNewProfieMode;
+        private bool _isInCreatingNewProfileMode;
         private bool _profileChanged;
 
         private bool _chkListViewHasChanged = true;
@@ -105,7 +105,7 @@ namespace AutomationModule.Views
             _userNotification = userNotification;
             _profilesRepository = profilesRepository;
             _importedScriptRepository = scriptRepository;
-            _magicsExecutor = scriptExecutor;
+            _scriptExecutor = scriptExecutor;
             _automationModuleFileManagement = automationModuleFileManagement;
             _automationModuleFileManagement.Initialize(lazyProcessContext);
             _resultNotification = resultNotification;
@@ -466,9 +466,9 @@ namespace AutomationModule.Views
         public bool AskUserToSaveProfile()
         {
             _log.Info("#Class ScriptParameters #Function AskUserToSaveProfile");
-            var selected = _isInCreatingNewProfieMode
+            var selected = _isInCreatingNewProfileMode
                 ? ((FullProfileDescription) ProfilesTemplateNames_ComboBox.SelectedItem)?.Name
-                    .Replace(EndMarks.EditedMark, EndMarks.StarterMarck).Trim()
+                    .Replace(EndMarks.EditedMark, EndMarks.UneditedMark).Trim()
                 : ((FullProfileDescription) ProfilesTemplateNames_ComboBox.SelectedItem)?.Name;
 
             var parametersSaved = ShowSaveProfileDialogBox(selected);
@@ -479,9 +479,9 @@ namespace AutomationModule.Views
         {
             _log.Info("#Class ScriptParameters #Function SaveProfileChanges");
             var selectedItem = ((FullProfileDescription) ProfilesTemplateNames_ComboBox.SelectionBoxItem)?.Name
-                .Replace(EndMarks.EditedMark, EndMarks.StarterMarck).Trim();
+                .Replace(EndMarks.EditedMark, EndMarks.UneditedMark).Trim();
             var selectedBoxItem = ((FullProfileDescription) ProfilesTemplateNames_ComboBox.SelectedItem)?.Name
-                .Replace(EndMarks.EditedMark, EndMarks.StarterMarck).Trim();
+                .Replace(EndMarks.EditedMark, EndMarks.UneditedMark).Trim();
             var parametersSaved = ShowSaveProfileDialogBox(selectedItem, selectedBoxItem);
             return parametersSaved;
         }
@@ -520,7 +520,7 @@ namespace AutomationModule.Views
                     HandleProfileTransaction(existingProfileToReplace).SleepUntilResult();
                     UpsertProfile(Parameters, defaultName).SleepUntilResult();
                     InitSaveProfileAs_Handler(defaultBoxItem ?? defaultName);
-                    _isInCreatingNewProfieMode = false;
+                    _isInCreatingNewProfileMode = false;
                     return true;
                 }
             }
@@ -535,7 +535,7 @@ namespace AutomationModule.Views
             _profileNames = _profilesRepository.GetProfiles(_dataBaseId).GetAwaiter().GetResult();
             ProfilesTemplateNames_ComboBox.ItemsSource = null;
             ProfilesTemplateNames_ComboBox.ItemsSource = _profileNames;
-            _isInCreatingNewProfieMode = false;
+            _isInCreatingNewProfileMode = false;
             ParametersApproved = true;
         }
 
@@ -553,9 +553,9 @@ namespace AutomationModule.Views
         public void DeleteProfile()
         {
             _log.Info("#Class ScriptParameters #Function DeleteProfile");
-            var selected = _isInCreatingNewProfieMode
+            var selected = _isInCreatingNewProfileMode
                 ? ((FullProfileDescription) ProfilesTemplateNames_ComboBox.SelectedItem)?.Name
-                    .Replace(EndMarks.EditedMark, EndMarks.StarterMarck).Trim()
+                    .Replace(EndMarks.EditedMark, EndMarks.UneditedMark).Trim()
                 : ((FullProfileDescription) ProfilesTemplateNames_ComboBox.SelectedItem)?.Name;
 
             var selectedItem = _profilesRepository.GetProfile(_dataBaseId, selected).GetAwaiter().GetResult();
@@ -588,7 +588,7 @@ namespace AutomationModule.Views
         /// </summary>
         private void CheckProfileStateAndAskUser()
         {
-            if (_isInCreatingNewProfieMode)
+            if (_isInCreatingNewProfileMode)
             {
                 return;
             }
@@ -613,7 +613,7 @@ namespace AutomationModule.Views
                 ProfilesTemplateNames_ComboBox.DisplayMemberPath = "Name";
                 ProfilesTemplateNames_ComboBox.SelectedValuePath = "Id";
 
-                _isInCreatingNewProfieMode = true;
+                _isInCreatingNewProfileMode = true;
             }
         }
 
@@ -644,13 +644,13 @@ namespace AutomationModule.Views
                         : ((FullProfileDescription) e.RemovedItems.Cast<object>().FirstOrDefault()).Id;
                     var newSelectedId = ((FullProfileDescription) ((Selector) e.Source).SelectedItem)?.Id;
                     if (oldSelectedId != newSelectedId
-                        && _isInCreatingNewProfieMode && newSelectedId != null
+                        && _isInCreatingNewProfileMode && newSelectedId != null
                         && oldSelectedId != -1)
                     {
                         _messageDialogFactory.CreateProfileSavingWindowV2(this, this).ShowDialog();
                     }
 
-                    _isInCreatingNewProfieMode = false;
+                    _isInCreatingNewProfileMode = false;
 
                     if (((ComboBox) e.Source).ItemsSource.Cast<FullProfileDescription>().All(x => x.Id != newSelectedId))
                     {
@@ -768,7 +768,7 @@ namespace AutomationModule.Views
 
                             try
                             {
-                                var taskResult = _magicsExecutor.ExecuteScript(scriptPath,
+                                var taskResult = _scriptExecutor.ExecuteScript(scriptPath,
                                     inputModelPath,
                                     outputPath,
                                     arguments,
@@ -799,7 +799,7 @@ namespace AutomationModule.Views
                         new ProgressDialogSettings(true, true, false,
                             "Process progress", 2, _scriptSelection.FullNamePath),
                         notifyMagics,
-                        _magicsExecutor);
+                        _scriptExecutor);
 
                     writeActionBackedUp();
 

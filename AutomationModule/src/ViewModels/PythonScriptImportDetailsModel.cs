@@ -24,7 +24,7 @@ namespace AutomationModule.ViewModels
 
         public DateTime ImportDate { get; set; }
 
-        public DateTime LastRUn { get; set; }
+        public DateTime LastRun { get; set; }
 
         public ObservableCollection<FavoriteScriptModel> Favorite { get; set; }
 

@@ -28,8 +28,8 @@ namespace AutomationModule.XamlTools
     }
 
     //Folder where the current assemly (DLL) is
-    private static readonly string assemlyFile = typeof(MessageDialog).Assembly.Location;
-    private static readonly string assemblyFolder = Path.GetDirectoryName(assemlyFile);
+    private static readonly string assemblyFile = typeof(MessageDialog).Assembly.Location;
+    private static readonly string assemblyFolder = Path.GetDirectoryName(assemblyFile);
 
     private static readonly double maxWindowHeight = SystemParameters.FullPrimaryScreenHeight * 0.9;
     private static readonly double maxWindowWidth = SystemParameters.FullPrimaryScreenWidth * 0.9;

@@ -80,7 +80,7 @@ namespace AutomationModule.WindowFactories
                     var manageScripts = _manageScriptsFactory.Create(processContext, null);
                     manageScripts.DecorateClosing(_fileCopyDecorator, _closeFullApplicationDecorator);
                     return manageScripts;
-                case AutomationModuleGuids.ProfileSelectionid:
+                case AutomationModuleGuids.ProfileSelectionId:
                     var profileSelection = _profileSelectionFactory.Create(processContext);
                     profileSelection.DecorateClosing(_fileCopyDecorator, _closeFullApplicationDecorator);
                     return profileSelection;

@@ -164,7 +164,7 @@ namespace AutomationModule.ViewModels
                             Version = g.Version,
                             CompatibilityVersion = g.CompatibilityVersion,
                             ImportDate = g.ImportDate,
-                            LastRUn = g.LastRun,
+                            LastRun = g.LastRun,
                             Favorite = new ObservableCollection<FavoriteScriptModel>(priorities.ToList()),
                             FavoriteSelectedItem = favoriteScript == null || favoriteScript.Id != g.Id ? 0 : 1
 

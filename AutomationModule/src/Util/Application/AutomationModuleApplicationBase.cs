@@ -10,7 +10,7 @@ namespace AutomationModule.Util.Application
 {
     public abstract class AutomationModuleApplicationBase : System.Windows.Application
     {
-        #region Subinterfaces
+        #region State handlers
         private abstract class StateHandler
         {
             public virtual void OnStartup(AutomationModuleApplicationBase self)
@@ -18,17 +18,17 @@ namespace AutomationModule.Util.Application
                 NotSupported();
             }
 
-            public virtual void OnMainWindowInitialized(AutomationModuleApplicationBase self)
+            public virtual void OnCancellationRequested(AutomationModuleApplicationBase self)
             {
                 NotSupported();
             }
 
-            public virtual void OnMainWindowStarted(AutomationModuleApplicationBase self)
+            public virtual void OnExit(AutomationModuleApplicationBase self)
             {
                 NotSupported();
             }
 
-            public virtual void OnMainWindowFinished(AutomationModuleApplicationBase self)
+            public virtual void OnRunFinished(AutomationModuleApplicationBase self)
             {
                 NotSupported();
             }
@@ -86,7 +86,7 @@ namespace AutomationModule.Util.Application
                 SwitchToFinished(self, exception);
             }
 
-            public override void OnMainWindowInitialized(AutomationModuleApplicationBase self)
+            public override void OnCancellationRequested(AutomationModuleApplicationBase self)
             {
                 SwitchToAwaitingCancellation(self);
             }
@@ -94,7 +94,7 @@ namespace AutomationModule.Util.Application
 
         private class StartedHandler : StateHandler
         {
-            public override void OnMainWindowStarted(AutomationModuleApplicationBase self)
+            public override void OnExit(AutomationModuleApplicationBase self)
             {
                 self.SwitchHandler(new RunningHandler());
             }
@@ -104,7 +104,7 @@ namespace AutomationModule.Util.Application
                 SwitchToFinished(self, exception);
             }
 
-            public override void OnMainWindowInitialized(AutomationModuleApplicationBase self)
+            public override void OnCancellationRequested(AutomationModuleApplicationBase self)
             {
                 SwitchToAwaitingCancellation(self);
             }
@@ -112,7 +112,7 @@ namespace AutomationModule.Util.Application
 
         private class RunningHandler : StateHandler
         {
-            public override void OnMainWindowFinished(AutomationModuleApplicationBase self)
+            public override void OnRunFinished(AutomationModuleApplicationBase self)
             {
                 self.SwitchHandler(new ExitHandler(PluginExitStatus.Success));
             }
@@ -122,7 +122,7 @@ namespace AutomationModule.Util.Application
                 SwitchToFinished(self, exception);
             }
 
-            public override void OnMainWindowInitialized(AutomationModuleApplicationBase self)
+            public override void OnCancellationRequested(AutomationModuleApplicationBase self)
             {
                 SwitchToAwaitingCancellation(self);
             }
@@ -132,12 +132,12 @@ namespace AutomationModule.Util.Application
         {
             private ManualResetEvent exitSignal;
 
-            public override void OnMainWindowStarted(AutomationModuleApplicationBase self)
+            public override void OnExit(AutomationModuleApplicationBase self)
             {
                 // Do nothing
             }
 
-            public override void OnMainWindowFinished(AutomationModuleApplicationBase self)
+            public override void OnRunFinished(AutomationModuleApplicationBase self)
             {
                 SwitchToExit(self, PluginExitStatus.Canceled);
             }
@@ -159,7 +159,7 @@ namespace AutomationModule.Util.Application
                 }
             }
 
-            public override void OnMainWindowInitialized(AutomationModuleApplicationBase self)
+            public override void OnCancellationRequested(AutomationModuleApplicationBase self)
             {
                 // Do nothing
             }
@@ -206,7 +206,7 @@ namespace AutomationModule.Util.Application
                 this.exception = exception;
             }
 
-            public override void OnMainWindowInitialized(AutomationModuleApplicationBase self)
+            public override void OnCancellationRequested(AutomationModuleApplicationBase self)
             {
                 // Do nothing
             }
@@ -221,14 +221,14 @@ namespace AutomationModule.Util.Application
                 return exception;
             }
         }
-        #endregion //Subinterfaces
+        #endregion //State handlers
 
-        #region Locks
+        #region State
         private readonly object AppLock = new object();
         private StateHandler handler = new InactiveHandler();
 
-        private CancellationTokenRegistration? ctr;
-        #endregion //Locks
+        private CancellationTokenRegistration? cancellationRegistration;
+        #endregion //State
 
         protected AutomationModuleApplicationBase(IProcessContext processContext, IPluginLogger log)
         {
@@ -274,7 +274,7 @@ namespace AutomationModule.Util.Application
                 waitRunHandle.Set();
                 Run();
 
-                OnMainWindowFinished();
+                OnRunFinished();
             }
             catch (Exception e)
             {
@@ -298,17 +298,17 @@ namespace AutomationModule.Util.Application
         {
             lock (AppLock)
             {
-                handler.OnMainWindowStarted(this);
+                handler.OnExit(this);
             }
 
             base.OnExit(e);
         }
     
-        private void OnMainWindowFinished()
+        private void OnRunFinished()
         {
             lock (AppLock)
             {
-                handler.OnMainWindowFinished(this);
+                handler.OnRunFinished(this);
             }
         }
 
@@ -345,7 +345,7 @@ namespace AutomationModule.Util.Application
             lock (AppLock)
             {
                 UnregisterCancellation();
-                handler.OnMainWindowInitialized(this);
+                handler.OnCancellationRequested(this);
             }
         }
 
@@ -355,7 +355,7 @@ namespace AutomationModule.Util.Application
             {
                 lock (AppLock)
                 {
-                    ctr = ProcessContext.CancelationToken.Register(BeginCancellation);
+                    cancellationRegistration = ProcessContext.CancelationToken.Register(BeginCancellation);
                 }
             }
         }
@@ -364,10 +364,10 @@ namespace AutomationModule.Util.Application
         {
             lock (AppLock)
             {
-                if (ctr.HasValue)
+                if (cancellationRegistration.HasValue)
                 {
-                    ctr.Value.Dispose();
-                    ctr = null;
+                    cancellationRegistration.Value.Dispose();
+                    cancellationRegistration = null;
                 }
             }
         }
@@ -394,7 +394,7 @@ namespace AutomationModule.Util.Application
         where T : AutomationModuleApplicationBase
     {
         private T _application;
-        private readonly Thread appthread;
+        private readonly Thread appThread;
         private Exception exception;
 
         public T Application { get => _application; private set => _application = value; }
@@ -402,14 +402,14 @@ namespace AutomationModule.Util.Application
         public AutomationModuleAsyncResult(T application)
         {
             Application = application;
-            appthread = application.Dispatcher.Thread;
+            appThread = application.Dispatcher.Thread;
             exception = null;
         }
 
         public AutomationModuleAsyncResult(Exception exception)
         {
             Application = null;
-            appthread = null;
+            appThread = null;
             this.exception = exception;
         }
 
@@ -423,7 +423,7 @@ namespace AutomationModule.Util.Application
         {
             if (Application != null)
             {
-                appthread.Join();
+                appThread.Join();
                 status = Application.ExitStatus;
                 exception = status == PluginExitStatus.Canceled || status == PluginExitStatus.Aborted ? new OperationCanceledException() : Application.UnhandledException;
             }

@@ -35,12 +35,12 @@ namespace AutomationModule
 
         private static void MoveBistContext()
         {
-            var filename1 = Environment.ExpandEnvironmentVariables(AppConstants.BistContextEnvironmentPath);
-            var filename2 = Environment.ExpandEnvironmentVariables(AppConstants.ContextPath);
+            var legacyContextFile = Environment.ExpandEnvironmentVariables(AppConstants.BistContextEnvironmentPath);
+            var contextFile = Environment.ExpandEnvironmentVariables(AppConstants.ContextPath);
 
-            if (File.Exists(filename1) && !File.Exists(filename2))
+            if (File.Exists(legacyContextFile) && !File.Exists(contextFile))
             {
-                File.Move(filename1, filename2);
+                File.Move(legacyContextFile, contextFile);
             }
         }
 
@@ -61,8 +61,7 @@ namespace AutomationModule
             _storage = databaseNeeded
                 ? AutomationModuleStorageV4.Create(new EmbeddedSources(), contextFile)
                 : null;
-            var container = Container.Create(GetConfigureServices(), AppConstants.LoggingPath + _timestring + AppConstants.LogFileFormat, typeof(ContainerFactory).Assembly);
-            return container;
+            return Container.Create(GetConfigureServices(), AppConstants.LoggingPath + _timestring + AppConstants.LogFileFormat, typeof(ContainerFactory).Assembly);
         }
 
         /// <summary>

@@ -7,6 +7,6 @@ namespace AutomationModule.Views
     {
         public const string EditedMark = " *";
 
-        public const string StarterMarck = "";
+        public const string UneditedMark = "";
     }
 }

@@ -450,7 +450,7 @@ namespace AutomationModule.XamlTools
       }
     }
 
-    private void SetupProgressBarNoticeForJS(int percentage)
+    private void SetProgressPercentage(int percentage)
     {
       ProgressBar.Maximum = 100;
       ProgressLabel.Text = string.Format(DialogTexts.PERCENTAGE_DONE, percentage);
@@ -482,7 +482,7 @@ namespace AutomationModule.XamlTools
           {
             if (foundPercentage != null)
             {
-              SetupProgressBarNoticeForJS(foundPercentage.Value);
+              SetProgressPercentage(foundPercentage.Value);
             }
             return;
           }
