@@ -11,7 +11,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
     public class ImportedScriptRepository : IImportedScriptRepository
     {
         private AutomationModuleStorageV4 _context;
-        private Task<List<ScriptDescription>> _taskToDo;
+        private Task<List<ScriptDescription>> _scriptDescriptions;
 
         public ImportedScriptRepository(AutomationModuleStorageV4 context)
         {
@@ -20,7 +20,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
 
         public async Task<long> ImportNewScript(ImportScript script)
         {
-            _taskToDo = null;
+            _scriptDescriptions = null;
             _context = _context.Recreate();
             var newScript = new ImportedScript
             {
@@ -49,7 +49,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
 
         public async Task<List<ScriptDescription>> GetScriptDescriptions()
         {
-            _taskToDo = null;
+            _scriptDescriptions = null;
             _context = _context.Recreate();
             var records = await _context.ImportedScripts.Select(i => new
             {
@@ -85,7 +85,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
 
         public async Task UpdateLastRun(long scriptId, DateTime newTime)
         {
-            _taskToDo = null;
+            _scriptDescriptions = null;
             _context = _context.Recreate();
             var script = await _context.ImportedScripts.FirstOrDefaultAsync(i => i.Id == scriptId);
             script.LastRun = newTime;
@@ -115,7 +115,7 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
 
         public async Task ChangeEnabledState(long id, bool? newState = null)
         {
-            _taskToDo = null;
+            _scriptDescriptions = null;
             _context = _context.Recreate();
             var script = await _context.ImportedScripts.FirstOrDefaultAsync(i => i.Id == id);
             if (script == null)
@@ -130,16 +130,16 @@ namespace AutomationModule.ContextHelp.VersionedDb._4.Repositories
         /// <returns>Task is returned from the time of method call and not from the time of awaiting</returns>
         public Task<List<ScriptDescription>> GetUpToDateScriptDescriptions()
         {
-            if (_taskToDo == null)
+            if (_scriptDescriptions == null)
             {
-                _taskToDo = GetScriptDescriptions();
+                _scriptDescriptions = GetScriptDescriptions();
             }
-            return _taskToDo;
+            return _scriptDescriptions;
         }
 
         public async Task DeleteScript(long scriptId)
         {
-            _taskToDo = null;
+            _scriptDescriptions = null;
             _context = _context.Recreate();
             await _context.RunScriptAsTransaction($"DELETE FROM ImportedScripts WHERE Id = {scriptId}");
         }
