@@ -43,40 +43,37 @@ namespace AutomationModule.Helper.ThreadManagement
                 taskBatch.Add(task.Value);
                 if (taskBatch.Count == 3)
                 {
-                    var results1 = await Task.WhenAll(taskBatch);
-                    taskResult.AddRange(results1);
+                    taskResult.AddRange(await Task.WhenAll(taskBatch));
                     taskBatch.Clear();
                 }
             }
 
             // With empty input or an exact multiple of three, this awaits an empty list and adds
             // nothing.
-            var results2 = await Task.WhenAll(taskBatch);
-            taskResult.AddRange(results2);
+            taskResult.AddRange(await Task.WhenAll(taskBatch));
 
             return taskResult;
         }
         public static async Task<List<T>> Multitask<T>(this IEnumerable<Lazy<Task<T>>> input, Action postProcessTask)
         {
-            var input2 = input.WithActions(postProcessTask);
+            var inputWithActions = input.WithActions(postProcessTask);
             List<Task<T>> taskBatch = new List<Task<T>>();
             List<T> taskResult = new List<T>();
-            foreach (var task in input2)
+            foreach (var task in inputWithActions)
             {
                 taskBatch.Add(task.Value);
                 if (taskBatch.Count == 3)
                 {
-                    var results1 = await Task.WhenAll(taskBatch);
+                    var batchResults = await Task.WhenAll(taskBatch);
                     // The final partial batch does not reach this call, so seven jobs give seven
                     // per-job calls and two batch calls.
                     postProcessTask();
-                    taskResult.AddRange(results1);
+                    taskResult.AddRange(batchResults);
                     taskBatch.Clear();
                 }
             }
 
-            var results2 = await Task.WhenAll(taskBatch);
-            taskResult.AddRange(results2);
+            taskResult.AddRange(await Task.WhenAll(taskBatch));
 
             return taskResult;
         }

@@ -10,7 +10,7 @@ namespace AutomationModule.Helper
     public class SharedData : ISharedData
     {
         private readonly IConfiguration _configuration;
-        private string _currentExcutionFolder;
+        private string _currentExecutionFolder;
         private long? _dataBaseId;
         public long? ProfileId { get; set; }
         public SharedData(IConfiguration configuration)
@@ -27,11 +27,11 @@ namespace AutomationModule.Helper
                 // Every assignment builds the path and creates the folder at once. Until the first
                 // assignment CurrentExecutionFolder is null, and a null id is formatted as empty
                 // text.
-                _currentExcutionFolder = Path.Combine(_configuration.ImportScriptDefaultDirectory,
+                _currentExecutionFolder = Path.Combine(_configuration.ImportScriptDefaultDirectory,
                         string.Format(StringTable.GetString64(), _dataBaseId));
-                Directory.CreateDirectory(_currentExcutionFolder);
+                Directory.CreateDirectory(_currentExecutionFolder);
             }
         }
-        public string CurrentExecutionFolder => _currentExcutionFolder;
+        public string CurrentExecutionFolder => _currentExecutionFolder;
     }
 }

@@ -34,9 +34,9 @@ namespace AutomationModule.Helper.SchemaManagement
             var parameterNames = schema.Contract?.ParameterSchema?.Properties.Select(x => x.Value.Type).ToList();
             if (parameterNames == null || !parameterNames.Any())
                 return (false, HelperFunctionResources.scripts_requires_parameter);
-            var unvalidParameter = parameterNames.FirstOrDefault(x => !_validFileTypes.Contains(x));
-            if (unvalidParameter != null)
-                return (false, HelperFunctionResources.script_parameter_type + unvalidParameter + HelperFunctionResources.script_parameter_type2 + string.Join(HelperFunctionResources.TO, _validFileTypes));
+            var invalidParameter = parameterNames.FirstOrDefault(x => !_validFileTypes.Contains(x));
+            if (invalidParameter != null)
+                return (false, HelperFunctionResources.script_parameter_type + invalidParameter + HelperFunctionResources.script_parameter_type2 + string.Join(HelperFunctionResources.TO, _validFileTypes));
             return (true, null);
         }
     }

@@ -14,12 +14,12 @@ namespace AutomationModule.Helper.ScriptManagement
         public ScriptOutputForPlugin Filter(string content)
         {
             _pluginLogger.Info(HelperFunctionResources.entering_Filter_function);
-            var py_returnLines = content.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Where(x => x.StartsWith(HelperFunctionResources.py_return_line)).ToList();
+            var pyReturnLines = content.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Where(x => x.StartsWith(HelperFunctionResources.py_return_line)).ToList();
             return new ScriptOutputForPlugin
             {
-                Info = GetMessage(py_returnLines, HelperFunctionResources.SEPERATOR_INFO),
-                Warning = GetMessage(py_returnLines, HelperFunctionResources.SEPERATOR_WARNING),
-                Error = GetMessage(py_returnLines, HelperFunctionResources.SEPERATOR_ERROR)
+                Info = GetMessage(pyReturnLines, HelperFunctionResources.SEPERATOR_INFO),
+                Warning = GetMessage(pyReturnLines, HelperFunctionResources.SEPERATOR_WARNING),
+                Error = GetMessage(pyReturnLines, HelperFunctionResources.SEPERATOR_ERROR)
             };
         }
         private static string GetMessage(IEnumerable<string> lines, string seperator)

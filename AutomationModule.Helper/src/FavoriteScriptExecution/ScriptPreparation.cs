@@ -17,8 +17,8 @@ namespace AutomationModule.Helper.FavoriteScriptExecution
 {
     public class ScriptPreparation : IScriptPreparation
     {
-        private readonly IImportedScriptRepository         mScriptRepository;
-        private readonly IParameterSchemaRepository        mParameterSchemaRepository;
+        private readonly IImportedScriptRepository         _scriptRepository;
+        private readonly IParameterSchemaRepository        _parameterSchemaRepository;
         private readonly IProfilesRepository                _profilesRepository;
         private readonly ISharedData               _sharedData;
         private readonly IPluginLogger              _pluginLogger;
@@ -29,10 +29,10 @@ namespace AutomationModule.Helper.FavoriteScriptExecution
                                  IProfilesRepository          profilesRepository,
                                  IPluginLogger              pluginLogger)
         {
-            mScriptRepository = scriptRepository;
+            _scriptRepository = scriptRepository;
             _sharedData = sharedData;
             _pluginLogger = pluginLogger;
-            mParameterSchemaRepository = parameterSchemaRepository;
+            _parameterSchemaRepository = parameterSchemaRepository;
             _profilesRepository = profilesRepository;
         }
 
@@ -59,7 +59,7 @@ namespace AutomationModule.Helper.FavoriteScriptExecution
         private async Task<SchemaDefinition> GetSchemaDefinition(long dataBaseId)
         {
             _pluginLogger.Info(Res.Log_GettingSchemaFromDB);
-            var schemaDb = await mParameterSchemaRepository.GetParameterSchemaToImport(dataBaseId);
+            var schemaDb = await _parameterSchemaRepository.GetParameterSchemaToImport(dataBaseId);
             var result = JsonConvert.DeserializeObject<SchemaDefinition>(schemaDb.Content);
             _pluginLogger.Info(Res.Log_DeserializingSchemaSucceeded);
             return result;
