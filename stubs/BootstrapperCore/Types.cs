@@ -1,6 +1,6 @@
 /*
  * Stand-in of the WiX v3 Burn engine's managed API: the enums, the command line and the event
- * arguments that the bootstrapper (006) uses, with only the members it uses. The enum values are
+ * arguments that the bootstrapper uses, with only the members it uses. The enum values are
  * those of the API, since the bootstrapper casts some of them.
  */
 namespace Microsoft.Tools.WindowsInstallerXml.Bootstrapper

@@ -35,13 +35,13 @@ namespace Bootstrapper
         {
             var attributes = assembly.GetCustomAttributes(typeof(NeutralResourcesLanguageAttribute), true);
 
-            var firstOrDefault = attributes.FirstOrDefault();
-            if (firstOrDefault == null)
+            var attribute = attributes.FirstOrDefault();
+            if (attribute == null)
             {
                 return CultureInfo.InvariantCulture;
             }
 
-            return CultureInfo.GetCultureInfo(((NeutralResourcesLanguageAttribute)firstOrDefault).CultureName);
+            return CultureInfo.GetCultureInfo(((NeutralResourcesLanguageAttribute)attribute).CultureName);
         }
 
         /// <summary>

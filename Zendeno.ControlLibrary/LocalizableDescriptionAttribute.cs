@@ -25,7 +25,7 @@ namespace Zendeno.ControlLibrary {
     public override String Description {
       get {
         if (!this._isLocalized) {
-          var rManager = this._resourcesType.InvokeMember(
+          var resourceManager = this._resourcesType.InvokeMember(
               "ResourceManager",
               BindingFlags.Static
               | BindingFlags.Public
@@ -44,8 +44,8 @@ namespace Zendeno.ControlLibrary {
 
 
           this._isLocalized = true;
-          if (rManager != null) {
-            this.DescriptionValue = rManager.GetString(this.DescriptionValue, resourceCulture);
+          if (resourceManager != null) {
+            this.DescriptionValue = resourceManager.GetString(this.DescriptionValue, resourceCulture);
           }
         }
         return this.DescriptionValue;
