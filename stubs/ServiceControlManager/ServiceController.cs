@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows service control manager, for the update tool (007). Mono does not
+ * Stand-in for the Windows service control manager, for the update tool (PluginSystemUpdate). Mono does not
  * implement ServiceController (GetServices throws NotImplementedException), so under Mono this one
  * knows the plug-in system server as the service MatPluginSystem: it is stopped unless the process
  * named by mono-service's lock file (MatPluginSystem.lock in the temporary folder: TMPDIR, else /tmp, as

@@ -10,8 +10,8 @@ namespace PluginSystemUpdate
   {
     static object CreateSetupConfigurator()
     {
-      var asms = System.Reflection.Assembly.LoadWithPartialName("Nordeno.PluginSystem.Setup");
-      return asms.CreateInstance("Nordeno.PluginSystem.Setup.ServerConfigurator");
+      var assembly = System.Reflection.Assembly.LoadWithPartialName("Nordeno.PluginSystem.Setup");
+      return assembly.CreateInstance("Nordeno.PluginSystem.Setup.ServerConfigurator");
     }
     static bool VerifyServiceRun()
     {
@@ -46,8 +46,8 @@ namespace PluginSystemUpdate
         {
           setup_configurator = CreateSetupConfigurator();
 
-          var createMethod = setup_configurator.GetType().GetMethod("AddPlugin");
-          var guid = createMethod.Invoke(setup_configurator, new object[] { xml_path });
+          var addPluginMethod = setup_configurator.GetType().GetMethod("AddPlugin");
+          var guid = addPluginMethod.Invoke(setup_configurator, new object[] { xml_path });
           if (log_writer != null)
             log_writer.WriteLine("Plugin added " + guid.ToString());
         }
@@ -85,8 +85,8 @@ namespace PluginSystemUpdate
         {
           setup_configurator = CreateSetupConfigurator();
 
-          var createMethod = setup_configurator.GetType().GetMethod("RemovePlugin");
-          createMethod.Invoke(setup_configurator, new object[] { plugin_guid });
+          var removePluginMethod = setup_configurator.GetType().GetMethod("RemovePlugin");
+          removePluginMethod.Invoke(setup_configurator, new object[] { plugin_guid });
           if (log_writer != null)
             log_writer.WriteLine("Plugin removed " + plugin_guid.ToString());
         }
