@@ -34,8 +34,8 @@ namespace FakePlugin.Processors
 							part.Name = new string(charArray);
 						};
 						
-						var firstPlatform = db.GetNumPlatforms();
-						for (int i = 0; i < firstPlatform; i++)
+						var numPlatforms = db.GetNumPlatforms();
+						for (int i = 0; i < numPlatforms; i++)
 						{
 							var platform = db.GetPlatform(i);
 							var numParts = platform.GetNumParts();

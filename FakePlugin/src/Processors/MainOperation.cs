@@ -12,7 +12,7 @@ namespace FakePlugin.Processors
 
         IAsyncResult IProcessor.BeginProcess(IProcessContext processContext, AsyncCallback asyncCallback, object asyncState)
         {
-            Action d = () =>
+            Action mainAction = () =>
             {
                 Exception error = null;
                 System.Threading.Thread thread = new System.Threading.Thread(() =>
@@ -27,7 +27,7 @@ namespace FakePlugin.Processors
                         for (int i = 0; i < numAssemblies; ++i)
                         {
                             AM.Assembly assembly = database.GetAssembly(i);
-                            bool temp = assembly.RemoveComponent(0);
+                            assembly.RemoveComponent(0);
                         }
                         database.SaveFile(files.Item2);
                     }
@@ -44,13 +44,13 @@ namespace FakePlugin.Processors
                     throw error;
             };
 
-            return d.BeginInvoke(asyncCallback, asyncState);
+            return mainAction.BeginInvoke(asyncCallback, asyncState);
         }
 
         void IProcessor.EndProcess(IAsyncResult asyncResult)
         {
-            Action d = (Action)((System.Runtime.Remoting.Messaging.AsyncResult)asyncResult).AsyncDelegate;
-            d.EndInvoke(asyncResult);
+            Action mainAction = (Action)((System.Runtime.Remoting.Messaging.AsyncResult)asyncResult).AsyncDelegate;
+            mainAction.EndInvoke(asyncResult);
         }
     }
 }

@@ -33,8 +33,8 @@ namespace FakePlugin.Processors
 			{
 				var inOutFiles = OperationContext.GetInOutFiles(processContext);
 				var inputFilePath = inOutFiles.Item1;
-				var outputFilePath = Path.GetDirectoryName(inOutFiles.Item2);
-				var logFile = Path.Combine(outputFilePath, "log_" + DateTime.Now.Date.ToString("d-MM-yy") + ".txt");
+				var outputFolderPath = Path.GetDirectoryName(inOutFiles.Item2);
+				var logFile = Path.Combine(outputFolderPath, "log_" + DateTime.Now.Date.ToString("d-MM-yy") + ".txt");
 				var textListener = new TextWriterTraceListener(logFile);
 				Trace.Listeners.Add(textListener);
 				
@@ -57,9 +57,9 @@ namespace FakePlugin.Processors
 					
 					int currentTest = 0;
 					int failedTests = 0;
-					foreach(var verificators in verificatorsList)
+					foreach(var verificator in verificatorsList)
 					{
-						Trace.WriteLine("Start: " + verificators.Name + "{" + verificators.FormatGuid.ToString() + "}");
+						Trace.WriteLine("Start: " + verificator.Name + "{" + verificator.FormatGuid.ToString() + "}");
 						Trace.WriteLine("========================================");
 						try
 						{
@@ -70,13 +70,13 @@ namespace FakePlugin.Processors
 							}
 							
 							Trace.WriteLine("   QueryInput.");
-							verificators.QueryInput(processContext);
-							verificators.VerifyQueryInputResult(processContext, initDB);
+							verificator.QueryInput(processContext);
+							verificator.VerifyQueryInputResult(processContext, initDB);
 							Trace.WriteLine("       Succceeded.");
 
 							Trace.WriteLine("   ApplyOutput.");
-							verificators.QueryApplyOutput(processContext, changedFilePath);
-							verificators.VerifyApplyOutputResult(processContext, changedDb);
+							verificator.QueryApplyOutput(processContext, changedFilePath);
+							verificator.VerifyApplyOutputResult(processContext, changedDb);
 							Trace.WriteLine("       Succeeded.");
 						}
 						catch (Exception ex)
@@ -86,7 +86,7 @@ namespace FakePlugin.Processors
 						}
 
 						Trace.WriteLine("========================================");
-						Trace.WriteLine(string.Format("Finish: {0}", verificators.Name));
+						Trace.WriteLine(string.Format("Finish: {0}", verificator.Name));
 						Trace.WriteLine("========================================");
 						currentTest++;
 
