@@ -1,5 +1,5 @@
 /*
- * Stand-in for the native AM database library DalraRa, which the C++/CLI wrapper FakePlugin.AM (009)
+ * Stand-in for the native AM database library DalraRa, which the C++/CLI wrapper FakePlugin.AM
  * calls. It keeps an in-memory model of a scene (unique parts, platforms with their parts and
  * external properties, assemblies with their components) behind "native" pointers, and reads and
  * writes it in a line-based file format of its own (the real MatAMX format is not in the repo):
