@@ -162,9 +162,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Licensing
           return;
         }
 
-        var enabled = (bool)value;
-
-        _llsConfigurator.SetAutoUpdateConfiguration(enabled, enabled, (ulong)ar.ExpiryPeriod);
+        _llsConfigurator.SetAutoUpdateConfiguration(value, value, (ulong)ar.ExpiryPeriod);
 
         _autoRenewal = null;
       }
@@ -308,16 +306,16 @@ namespace Nordeno.Licensing.RegistrationWizard.Licensing
       var properties = check.GetCheckedModuleProperties();
       var unique = new List<(String, String)>();
 
-      bool one(LicensePluginsNet.AldaLorModule l)
+      bool isFirstOccurrence(LicensePluginsNet.AldaLorModule l)
       {
-        var elem = (l.ModuleName, l.ModuleVersion);
-        if (unique.Contains(elem)) return false;
+        var nameAndVersion = (l.ModuleName, l.ModuleVersion);
+        if (unique.Contains(nameAndVersion)) return false;
 
-        unique.Add(elem);
+        unique.Add(nameAndVersion);
         return true;
       }
 
-      string d(string id)
+      string displayName(string id)
       {
         var license = _licenses.FirstOrDefault(l => l.ID == id);
 
@@ -326,11 +324,11 @@ namespace Nordeno.Licensing.RegistrationWizard.Licensing
         return license.DisplayName;
       }
 
-      var mms = modules.Distinct().OfType<LicensePluginsNet.AldaLorModule>().Where(one).OrderBy(l => l.ModuleName, Nordeno.UI.VisualComponents.Behaviors.NaturalOrder.StringComparer).ThenBy(l => l.ModuleVersion, Nordeno.UI.VisualComponents.Behaviors.NaturalOrder.StringComparer)
+      var moduleInformation = modules.Distinct().OfType<LicensePluginsNet.AldaLorModule>().Where(isFirstOccurrence).OrderBy(l => l.ModuleName, Nordeno.UI.VisualComponents.Behaviors.NaturalOrder.StringComparer).ThenBy(l => l.ModuleVersion, Nordeno.UI.VisualComponents.Behaviors.NaturalOrder.StringComparer)
       .Select(l => new ModuleInformation
       {
         ID = l.ModuleName,
-        DisplayName = d(l.ModuleName),
+        DisplayName = displayName(l.ModuleName),
         Version = l.ModuleVersion,
         Type = ModuleTypeByProperties(properties, l.ModuleName),
         ExpiresAt = l.EndDate,
@@ -340,7 +338,7 @@ namespace Nordeno.Licensing.RegistrationWizard.Licensing
         UseFloatingLicense = check.GetModuleUseRemoteServers(l.ModuleName, l.ModuleVersion)
       });
 
-      return mms.ToArray();
+      return moduleInformation.ToArray();
     }
 
     public ModuleInformation[] ExpiredModules() => QueryModules(_licenses.Where(l => l.Expired));
@@ -356,19 +354,19 @@ namespace Nordeno.Licensing.RegistrationWizard.Licensing
 
       var results = check.CheckLicenses(licenses.ToDictionary(l => l.ID, l => l.Version));
 
-      var check2 = check as LicensePluginsNet.IAldaLorCheck;
+      var aldaLorCheck = check as LicensePluginsNet.IAldaLorCheck;
 
       var extraInformation = new Dictionary<string, (ModuleType Type, bool UseFloating)>();
 
-      if (queryExtraInformation && check2 != null)
+      if (queryExtraInformation && aldaLorCheck != null)
       {
-        var properties = check2.GetCheckedModuleProperties();
+        var properties = aldaLorCheck.GetCheckedModuleProperties();
 
         foreach (var license in licenses)
         {
           var type = ModuleTypeByProperties(properties, license.ID);
 
-          var useFloatingLicense = check2.GetModuleUseRemoteServers(license.ID, license.Version);
+          var useFloatingLicense = aldaLorCheck.GetModuleUseRemoteServers(license.ID, license.Version);
 
           extraInformation[license.ID] = (type, useFloatingLicense);
         }
@@ -487,20 +485,20 @@ namespace Nordeno.Licensing.RegistrationWizard.Licensing
       => _serverManipulation.RunSync(() =>
       {
         var servers = TryGetServers();
-        var mgmt = _external.GetManagementInterface();
+        var management = _external.GetManagementInterface();
 
         var remove = servers == null || servers.Contains(address) == false;
 
-        if (remove && !mgmt.AddServer(address).IsSuccess())
+        if (remove && !management.AddServer(address).IsSuccess())
         {
           return false;
         }
 
-        var (_, version) = mgmt.GetServerVersion(address);
+        var (_, version) = management.GetServerVersion(address);
 
         if (remove)
         {
-          mgmt.DeleteServer(address);
+          management.DeleteServer(address);
         }
 
         return version.IsSuccess();

@@ -97,9 +97,9 @@ namespace Nordeno.Licensing.RegistrationWizard.Modal
 
 		public static WindowDisabler Disable(IntPtr windowHandle)
 		{
-			var d = new WindowDisabler(windowHandle);
-			d.Disable();
-			return d;
+			var disabler = new WindowDisabler(windowHandle);
+			disabler.Disable();
+			return disabler;
 		}
 
 		public WindowDisabler(IntPtr windowHandle)
