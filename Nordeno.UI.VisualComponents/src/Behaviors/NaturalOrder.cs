@@ -54,8 +54,8 @@ namespace Nordeno.UI.VisualComponents.Behaviors
                     if (na != nb)
                         return na.CompareTo(nb);
 
-                    var ha = isSeparatorAt(ia, a, la, ref separator);
-                    var hb = isSeparatorAt(ib, b, lb, ref separator);
+                    var ha = IsSeparatorAt(ia, a, la, ref separator);
+                    var hb = IsSeparatorAt(ib, b, lb, ref separator);
 
                     if (!ha && !hb)
                         continue;
@@ -117,7 +117,7 @@ namespace Nordeno.UI.VisualComponents.Behaviors
             return result;
         }
 
-        private static bool isSeparatorAt(int index, string source, int n, ref string separator)
+        private static bool IsSeparatorAt(int index, string source, int n, ref string separator)
         {
             if (index == n)
                 return false;
@@ -132,7 +132,7 @@ namespace Nordeno.UI.VisualComponents.Behaviors
         private static double ParseNaturalDouble(ref int index, string source, int n)
         {
             double result = 0d;
-            var what = 0.1;
+            var weight = 0.1;
             
             for (; index < n; index++)
             {
@@ -141,8 +141,8 @@ namespace Nordeno.UI.VisualComponents.Behaviors
                 if (!char.IsDigit(c))
                     break;
 
-                result += what * (c - '0');
-                what *= 0.1;
+                result += weight * (c - '0');
+                weight *= 0.1;
             }
 
             return result;
