@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native AldaLor and FlexNet Publisher licence plug-ins, which the C++/CLI wrappers
- * of LicensePluginsNet (015) drive through LicensePluginWrapper objects. It always refuses: no
+ * of LicensePluginsNet drive through LicensePluginWrapper objects. It always refuses: no
  * licence is found, checked, locked, released, counted, added or activated, no licence server can be
  * reached, and what it lists is empty. It keeps, per plug-in and module, whether the module may use
  * the remote licence servers, which grants nothing. Its codes are those of LicenseArchitectureNet's
