@@ -1,11 +1,12 @@
 /*
- * Stand-in for the native side of the telemetry glue in 016: the C++ wrapper
- * Statistic::MicrosoftInsightsWrapper and the std and msclr types that the decompiled managed
- * functions of Module1 take pointers to. It is compiled into the same assembly, as the native code
- * was linked into the C++/CLI one. The types only lay out what Module1 reads: the wrapper's
- * availability flag, its implementation holding the gcroot of the TelemetryClient, wide strings,
- * and the opaque chunks. MicrosoftInsightsWrapper also offers what the native callers of the glue
- * do: compute the machine ID and track a feature event through a TelemetryClient.
+ * Stand-in for the native side of the telemetry glue in StatisticWrapper: the C++ wrapper
+ * Statistic::MicrosoftInsightsWrapper and the std and msclr types that the managed functions of
+ * StatisticWrapperFunctions take pointers to. It is compiled into the same assembly, as the native
+ * code was linked into the C++/CLI one. The types only lay out what StatisticWrapperFunctions
+ * reads: the wrapper's availability flag, its implementation holding the gcroot of the
+ * TelemetryClient, wide strings, and the opaque chunks. MicrosoftInsightsWrapper also offers what
+ * the native callers of the glue do: compute the machine ID and track a feature event through a
+ * TelemetryClient.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -22,14 +23,14 @@ namespace std
         public int Length;
     }
 
-    public unsafe struct Chunk24C
+    public unsafe struct TraceValueChunk
     {
         public Statistic.TraceValue* Value;
         public long Reserved1;
         public long Reserved2;
     }
 
-    public unsafe struct Handle8A
+    public unsafe struct ImplHandle
     {
         public Statistic.MicrosoftInsightsWrapper.MicrosoftInsightsWrapperImpl* Impl;
     }
@@ -56,7 +57,7 @@ namespace Statistic
     public unsafe struct MicrosoftInsightsWrapper
     {
         public byte IsAvailable;
-        public std.Handle8A Impl;
+        public std.ImplHandle Impl;
 
         public struct MicrosoftInsightsWrapperImpl
         {
@@ -65,7 +66,7 @@ namespace Statistic
 
         public static string ComputeUserMachineId(string i_bios_id)
         {
-            return Module1.ComputeUserMachineId(i_bios_id);
+            return StatisticWrapperFunctions.ComputeUserMachineId(i_bios_id);
         }
 
         /// <summary>
@@ -75,14 +76,14 @@ namespace Statistic
         {
             var impl = new MicrosoftInsightsWrapperImpl();
             var root = &impl.Client;
-            Module1.SetTelemetryClient(Module1.AllocTelemetryHandle(root), i_client);
+            StatisticWrapperFunctions.SetTelemetryClient(StatisticWrapperFunctions.AllocTelemetryHandle(root), i_client);
             fixed (char* feature = i_feature, sub_feature = i_sub_feature)
             {
                 var featureString = new std.WideString { Characters = feature, Length = i_feature.Length };
                 var subFeatureString = new std.WideString { Characters = sub_feature, Length = i_sub_feature.Length };
-                Module1.TrackFeatureEvent(&impl, &featureString, &subFeatureString);
+                StatisticWrapperFunctions.TrackFeatureEvent(&impl, &featureString, &subFeatureString);
             }
-            Module1.FreeTelemetryHandle(root);
+            StatisticWrapperFunctions.FreeTelemetryHandle(root);
         }
     }
 }

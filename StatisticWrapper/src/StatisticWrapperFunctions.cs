@@ -9,7 +9,7 @@ using Microsoft.ApplicationInsights.DataContracts;
 using Microsoft.ApplicationInsights.Extensibility.Implementation;
 using TraceValue = Statistic.TraceValue;
 
-internal unsafe partial class Module1
+internal unsafe partial class StatisticWrapperFunctions
 {
     internal static string ManagedStringFromWide(std.WideString* i_string)
     {
@@ -86,7 +86,7 @@ internal unsafe partial class Module1
         *(bool*)_this = i_available;
     }
 
-    internal static TraceValue* GetTraceValuePtr(std.Chunk24C* _chunk)
+    internal static TraceValue* GetTraceValuePtr(std.TraceValueChunk* _chunk)
     {
         return *(TraceValue**)_chunk;
     }
@@ -95,8 +95,7 @@ internal unsafe partial class Module1
     internal static TelemetryClient GetTelemetryClient(msclr.TelemetryClientRoot* _context)
     {
         GCHandle _handle = GCHandle.FromIntPtr(new IntPtr(*(long*)_context));
-        TelemetryClient _tc = (TelemetryClient)_handle.Target;
-        return _tc;
+        return (TelemetryClient)_handle.Target;
     }
 
     [System.Diagnostics.DebuggerStepThrough]
@@ -126,7 +125,7 @@ internal unsafe partial class Module1
         return _context;
     }
 
-    internal static statistic_wrapper.MicrosoftInsightsWrapperImpl* GetWrapperImpl(std.Handle8A* _this)
+    internal static statistic_wrapper.MicrosoftInsightsWrapperImpl* GetWrapperImpl(std.ImplHandle* _this)
     {
         return *(statistic_wrapper.MicrosoftInsightsWrapperImpl**)_this;
     }
