@@ -1,5 +1,5 @@
 /*
- * Stand-in for the licence server that NorraVio (019) talks to, on this computer's loopback at the
+ * Stand-in for the licence server that NorraVio talks to, on this computer's loopback at the
  * port that NorraVio gives the local server (LicSrvDefines.LicSrvKeyDefaultPortFloating). It speaks
  * the client's protocol (packets framed and PDES-encrypted as PacketEncryptorProcessor reads them,
  * answers to newer requests signed with its own RSA key) and always refuses: it tells its version,
