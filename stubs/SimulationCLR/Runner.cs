@@ -1,6 +1,6 @@
 /*
  * Stand-in for SimulationCLR, the C++/CLI wrapper of the native build-simulation engine that
- * SimulationPlugin (026) drives. The engine is not rebuilt: its checks pass, its dialogs (settings,
+ * SimulationPlugin drives. The engine is not rebuilt: its checks pass, its dialogs (settings,
  * calibration, job manager, manual simulation, about) show nothing, and each run that produces a
  * result hands the plug-in a copy of its input as that result, through the plug-in's SenderToMagics
  * callback, freeing the path that the callback returns as the native side would, and deleting that copy.

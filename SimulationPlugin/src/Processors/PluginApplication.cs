@@ -22,7 +22,7 @@ namespace SimulationPlugin.Processors
             ResultLoader = SendToMagicsImpl;
         }
 
-        public static void _InitializeWindow(Window window)
+        public static void InitializeWindow(Window window)
         {
             double currentWidth = window.Width;
             double currentHeight = window.Height;
@@ -55,7 +55,7 @@ namespace SimulationPlugin.Processors
             
             
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = magicsContext.Hwnd };
 
             bool runAutorepair = false;
@@ -78,7 +78,7 @@ namespace SimulationPlugin.Processors
         {
             IntPtr ownerHandle = OperationContext.GetOwnerWindowHandle(ProcessContext);
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = ownerHandle };
 
             Runner runner = new Runner();
@@ -106,7 +106,7 @@ namespace SimulationPlugin.Processors
              Runner runner = new Runner();
             IntPtr ownerHandle = OperationContext.GetOwnerWindowHandle(ProcessContext);
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = ownerHandle };
             MagicsContext magicsContext = new MagicsContext(OperationContext.GetOwnerWindowHandle(ProcessContext));
             DataBaseUtil.FillMagicsContent(ProcessContext, ref magicsContext);
@@ -118,7 +118,7 @@ namespace SimulationPlugin.Processors
             Runner runner = new Runner();
             IntPtr ownerHandle = OperationContext.GetOwnerWindowHandle(ProcessContext);
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = ownerHandle };
             MagicsContext magicsContext = new MagicsContext(OperationContext.GetOwnerWindowHandle(ProcessContext));
             DataBaseUtil.FillMagicsContent(ProcessContext, ref magicsContext);
@@ -137,7 +137,7 @@ namespace SimulationPlugin.Processors
             DataBaseUtil.FillMagicsContent(ProcessContext, ref magicsContext);
 
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = magicsContext.Hwnd };
             runner.RunJobManager(ResultLoader, magicsContext);
         }
@@ -150,7 +150,7 @@ namespace SimulationPlugin.Processors
             DataBaseUtil.FillMagicsContent(ProcessContext, ref magicsContext);
 
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = magicsContext.Hwnd };
 
             try
@@ -168,7 +168,7 @@ namespace SimulationPlugin.Processors
             MagicsContext magicsContext = new MagicsContext(OperationContext.GetOwnerWindowHandle(ProcessContext));
             DataBaseUtil.FillMagicsContent(ProcessContext, ref magicsContext);
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = magicsContext.Hwnd };
             runner.RunManualSimulation(magicsContext);
         }
@@ -178,7 +178,7 @@ namespace SimulationPlugin.Processors
             MagicsContext magicsContext = new MagicsContext(OperationContext.GetOwnerWindowHandle(ProcessContext));
             DataBaseUtil.FillMagicsContent(ProcessContext, ref magicsContext);
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = magicsContext.Hwnd };
             runner.RunAboutSimulation(i_plugin_system_version, magicsContext);
         }
@@ -192,7 +192,7 @@ namespace SimulationPlugin.Processors
             
 
             CustomWindow window = new CustomWindow();
-            _InitializeWindow(window);
+            InitializeWindow(window);
             WindowInteropHelper owner = new WindowInteropHelper(window) { Owner = magicsContext.Hwnd };
 
             bool runAutorepair = false;
