@@ -24,17 +24,17 @@ namespace Nordeno.PluginSystem.Plugin.Helper
 		public static Container Create(Action<Container> configure, string logFilePath, Assembly assembly)
 		{
 			var container = new Container();
-			container.AddSingleTon<IPluginLogger>(new PluginLogger(logFilePath, assembly));
+			container.AddSingleton<IPluginLogger>(new PluginLogger(logFilePath, assembly));
 			configure(container);
 			return container;
 		}
 
-		public void AddSingleTon<TService>(TService instance)
+		public void AddSingleton<TService>(TService instance)
 		{
 			_services[typeof(TService)] = () => instance;
 		}
 
-		public void AddSingleTon<TService, TImplementation>() where TImplementation : TService
+		public void AddSingleton<TService, TImplementation>() where TImplementation : TService
 		{
 			var instance = new Lazy<object>(() => Construct(typeof(TImplementation)));
 			_services[typeof(TService)] = () => instance.Value;

@@ -81,7 +81,7 @@ namespace AutomationModule
 
                 var isOldApplication = !File.Exists(Path.GetPathRoot(assemblyPath) + AppConstants.PythonEnvironmentPath);
 
-                container.AddSingleTon<IConfiguration>(new Configuration
+                container.AddSingleton<IConfiguration>(new Configuration
                 {
                     PathOfLogFile = Environment.ExpandEnvironmentVariables(AppConstants.LoggingPath + _timestring + AppConstants.LogFileFormat),
                     CertificateThumbprints = new[] { AppConstants.CertificateThumbprintDebug, AppConstants.CertificateThumbprintRelease, AppConstants.CertificateThumbprintReleaseV2 },
@@ -96,57 +96,57 @@ namespace AutomationModule
                     AboutThirdPartyLicenses = assemblyPath + AppConstants.ThirdPartyLicencesFile,
                     UseOldUi = isOldApplication,
                 });
-                container.AddSingleTon<IPackageExtractor, PackageExtractor>();
-                container.AddSingleTon<IPackageValidator, PackageValidator>();
-                container.AddSingleTon<ICmdCreator, CmdCreator>();
-                container.AddSingleTon<ICmdExecutor, CmdExecutor>();
-                container.AddSingleTon<IScriptExecutor, ScriptExecutor>();
-                container.AddSingleTon<Lazy<IAdministratePythonScriptsFactory>>(new Lazy<IAdministratePythonScriptsFactory>(container.Resolve<IAdministratePythonScriptsFactory>));
-                container.AddSingleTon<ISharedData, SharedData>();
-                container.AddSingleTon<IFileCopyDecorator, FileCopyDecorator>();
-                container.AddSingleTon<ICloseFullApplicationDecorator, CloseFullApplicationDecorator>();
+                container.AddSingleton<IPackageExtractor, PackageExtractor>();
+                container.AddSingleton<IPackageValidator, PackageValidator>();
+                container.AddSingleton<ICmdCreator, CmdCreator>();
+                container.AddSingleton<ICmdExecutor, CmdExecutor>();
+                container.AddSingleton<IScriptExecutor, ScriptExecutor>();
+                container.AddSingleton<Lazy<IAdministratePythonScriptsFactory>>(new Lazy<IAdministratePythonScriptsFactory>(container.Resolve<IAdministratePythonScriptsFactory>));
+                container.AddSingleton<ISharedData, SharedData>();
+                container.AddSingleton<IFileCopyDecorator, FileCopyDecorator>();
+                container.AddSingleton<ICloseFullApplicationDecorator, CloseFullApplicationDecorator>();
                 if (_automationModuleFileManagement != null)
                 {
-                    container.AddSingleTon<IPluginFileManagement>(_automationModuleFileManagement);
+                    container.AddSingleton<IPluginFileManagement>(_automationModuleFileManagement);
                 }
                 else
                 {
-                    container.AddSingleTon<IPluginFileManagement, PluginFileManagement>();
+                    container.AddSingleton<IPluginFileManagement, PluginFileManagement>();
                 }
 
-                container.AddSingleTon<ISelectAndExecuteScriptFactory, SelectAndExecuteScriptFactory>();
-                container.AddSingleTon<IManageScriptsFactory, ManageScriptsFactory>();
+                container.AddSingleton<ISelectAndExecuteScriptFactory, SelectAndExecuteScriptFactory>();
+                container.AddSingleton<IManageScriptsFactory, ManageScriptsFactory>();
                 container.AddScoped<IAutomationModuleOperation, AutomationModuleOperation>();
-                container.AddSingleTon<ISchemaManagerFactory, SchemaManagerFactory>();
-                container.AddSingleTon<ISchemaContentValidator, SchemaContentValidator>();
-                container.AddSingleTon<ISchemaDataAnalysis, SchemaDataAnalysis>();
-                container.AddSingleTon<IAdministratePythonScriptsFactory, AdministratePythonScriptsFactory>();
-                container.AddSingleTon<IScriptParametersFactory, ScriptParametersFactory>();
-                container.AddSingleTon(_log.Value);
-                container.AddSingleTon<IImportPythonScriptStatusFactory, ImportPythonScriptStatusFactory>();
-                container.AddSingleTon<IImportScriptPackageFactory, ImportScriptPackageFactory>();
-                container.AddSingleTon<IFileManagement, FileManagement>();
-                container.AddSingleTon<IUserNotification, UserNotification>();
-                container.AddSingleTon<IResultNotification, ResultNotification>();
-                container.AddSingleTon<IStartWindowFactory, StartWindowFactory>();
-                container.AddSingleTon<IAboutWindowFactory, AboutWindowFactory>();
-                container.AddSingleTon<ISyncer, Syncer>();
-                container.AddSingleTon<IToast, Toast>();
-                container.AddSingleTon<IFavoriteScriptManager, FavoriteScriptManager>();
-                container.AddSingleTon<IFavoriteScriptExecutor, FavoriteScriptExecutor>();
-                container.AddSingleTon<IScriptPreparation, ScriptPreparation>();
-                container.AddSingleTon<ILicenseCheckerFactory, LicenseCheckerFactory>();
-                container.AddSingleTon<IScriptOutputFiltering, ScriptOutputFiltering>();
-                container.AddSingleTon<IScriptOutputReporter, ScriptOutputReporter>();
-                container.AddSingleTon<IRealtimeCmdExecutor, RealtimeCmdExecutor>();
-                container.AddSingleTon<IFileAndFolderOpening, FileAndFolderOpening>();
-                container.AddSingleTon<IImportedScriptRepository, ImportedScriptRepository>();
-                container.AddSingleTon<IImportScriptSettingsRepository, ImportScriptSettingsRepository>();
-                container.AddSingleTon<IParameterSchemaRepository, ParameterSchemaRepository>();
-                container.AddSingleTon<IProfilesRepository, ProfilesRepository>();
-                container.AddSingleTon<IProfileSelectionFactory, ProfileSelectionFactory>();
-                container.AddSingleTon<ISaveProfileAsFactory, SaveProfileAsFactory>();
-                container.AddSingleTon<IMessageDialogFactory, MessageDialogFactory>();
+                container.AddSingleton<ISchemaManagerFactory, SchemaManagerFactory>();
+                container.AddSingleton<ISchemaContentValidator, SchemaContentValidator>();
+                container.AddSingleton<ISchemaDataAnalysis, SchemaDataAnalysis>();
+                container.AddSingleton<IAdministratePythonScriptsFactory, AdministratePythonScriptsFactory>();
+                container.AddSingleton<IScriptParametersFactory, ScriptParametersFactory>();
+                container.AddSingleton(_log.Value);
+                container.AddSingleton<IImportPythonScriptStatusFactory, ImportPythonScriptStatusFactory>();
+                container.AddSingleton<IImportScriptPackageFactory, ImportScriptPackageFactory>();
+                container.AddSingleton<IFileManagement, FileManagement>();
+                container.AddSingleton<IUserNotification, UserNotification>();
+                container.AddSingleton<IResultNotification, ResultNotification>();
+                container.AddSingleton<IStartWindowFactory, StartWindowFactory>();
+                container.AddSingleton<IAboutWindowFactory, AboutWindowFactory>();
+                container.AddSingleton<ISyncer, Syncer>();
+                container.AddSingleton<IToast, Toast>();
+                container.AddSingleton<IFavoriteScriptManager, FavoriteScriptManager>();
+                container.AddSingleton<IFavoriteScriptExecutor, FavoriteScriptExecutor>();
+                container.AddSingleton<IScriptPreparation, ScriptPreparation>();
+                container.AddSingleton<ILicenseCheckerFactory, LicenseCheckerFactory>();
+                container.AddSingleton<IScriptOutputFiltering, ScriptOutputFiltering>();
+                container.AddSingleton<IScriptOutputReporter, ScriptOutputReporter>();
+                container.AddSingleton<IRealtimeCmdExecutor, RealtimeCmdExecutor>();
+                container.AddSingleton<IFileAndFolderOpening, FileAndFolderOpening>();
+                container.AddSingleton<IImportedScriptRepository, ImportedScriptRepository>();
+                container.AddSingleton<IImportScriptSettingsRepository, ImportScriptSettingsRepository>();
+                container.AddSingleton<IParameterSchemaRepository, ParameterSchemaRepository>();
+                container.AddSingleton<IProfilesRepository, ProfilesRepository>();
+                container.AddSingleton<IProfileSelectionFactory, ProfileSelectionFactory>();
+                container.AddSingleton<ISaveProfileAsFactory, SaveProfileAsFactory>();
+                container.AddSingleton<IMessageDialogFactory, MessageDialogFactory>();
 
                 var storage = _storage?.GetAwaiter().GetResult();
 
@@ -154,7 +154,7 @@ namespace AutomationModule
                 {
                     storage = new AutomationModuleStorageV4(true);
                 }
-                container.AddSingleTon(storage);
+                container.AddSingleton(storage);
 
             };
         }

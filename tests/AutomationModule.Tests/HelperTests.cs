@@ -43,11 +43,11 @@ namespace AutomationModule.Tests
         {
             _container = Container.Create(container =>
             {
-                container.AddSingleTon<IConfiguration>(new Configuration { CertificateThumbprints = new[] { AppConstants.CertificateThumbprintDebug, AppConstants.CertificateThumbprintRelease, AppConstants.CertificateThumbprintReleaseV2 } });
-                container.AddSingleTon<IPackageExtractor, PackageExtractor>();
-                container.AddSingleTon<IPackageValidator, PackageValidator>();
-                container.AddSingleTon<ISchemaManagerFactory, SchemaManagerFactory>();
-                container.AddSingleTon<IScriptOutputFiltering, ScriptOutputFiltering>();
+                container.AddSingleton<IConfiguration>(new Configuration { CertificateThumbprints = new[] { AppConstants.CertificateThumbprintDebug, AppConstants.CertificateThumbprintRelease, AppConstants.CertificateThumbprintReleaseV2 } });
+                container.AddSingleton<IPackageExtractor, PackageExtractor>();
+                container.AddSingleton<IPackageValidator, PackageValidator>();
+                container.AddSingleton<ISchemaManagerFactory, SchemaManagerFactory>();
+                container.AddSingleton<IScriptOutputFiltering, ScriptOutputFiltering>();
             }, _logFile, typeof(HelperTests).Assembly);
         }
 

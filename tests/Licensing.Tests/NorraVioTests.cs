@@ -60,7 +60,7 @@ namespace Licensing.Tests
         public void TheAutomationModuleLicenceCheckIsRefusedByTheServerAndLogged()
         {
             var logFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".log");
-            var factory = Container.Create(c => c.AddSingleTon<ILicenseCheckerFactory, LicenseCheckerFactory>(), logFile, typeof(NorraVioTests).Assembly).Resolve<ILicenseCheckerFactory>();
+            var factory = Container.Create(c => c.AddSingleton<ILicenseCheckerFactory, LicenseCheckerFactory>(), logFile, typeof(NorraVioTests).Assembly).Resolve<ILicenseCheckerFactory>();
             using (new LicenseServer.Server())
             {
                 Assert.False(factory.Create(LicenseCheckerType.Register).HasLicense());

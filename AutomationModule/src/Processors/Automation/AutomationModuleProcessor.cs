@@ -33,8 +33,8 @@ namespace AutomationModule.Processors.Automation
         private void Process(IProcessContext processContext)
         {
             var container = ContainerFactory.Create(true);
-            container.AddSingleTon(_processorContext);
-            container.AddSingleTon(new Lazy<IProcessContext>(() => processContext));
+            container.AddSingleton(_processorContext);
+            container.AddSingleton(new Lazy<IProcessContext>(() => processContext));
             var log = container.Resolve<IPluginLogger>();
             var operation = container.Resolve<IAutomationModuleOperation>();
 
