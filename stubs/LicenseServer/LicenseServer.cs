@@ -38,7 +38,7 @@ namespace LicenseServer
         private bool _autoUpdateVoucherLicenses;
         private ulong _autoUpdateDaysLeft;
 
-        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
+        private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(1024);
         private readonly byte[] _keyId = new byte[LicSrvDefines.KeyIdBinSize];
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, (int)LicSrvDefines.LicSrvKeyDefaultPortFloating);
 
@@ -46,6 +46,8 @@ namespace LicenseServer
         {
             new Random().NextBytes(_keyId);
             _listener.Start();
+            // Mono makes the key pair on its first use; make it before the first connection is taken, so the first answer comes within the client's time-out.
+            _key.ExportParameters(false);
             new Thread(Accept) { IsBackground = true }.Start();
         }
 
